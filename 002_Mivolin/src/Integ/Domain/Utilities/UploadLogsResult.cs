@@ -1,0 +1,9 @@
+namespace Mivolin.Integ.Domain.Utilities
+{
+    /// <summary>
+    /// Empty result type with no members of its own.
+    /// </summary>
+    public class UploadLogsResult : IUploadLogsResult
+    {
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Diagnostics;
+using Microsoft.VisualBasic;
+using Microsoft.VisualBasic.CompilerServices;
+
+/// <summary>
+/// Registry paths shared by the hooks; several call sites repeat these strings as literals, so a
+/// change here must be mirrored there.
+/// </summary>
+public class RegistryKeysVB : object
+{
+	public const string MIVOLIN_TENDERS_REGISTRY_LOCATION = "HKEY_LOCAL_MACHINE\\SOFTWARE\\Mivolin\\RMS.Interface\\TenderTypes";
+
+	public const string CASHOUT_TENDERS_REGISTRY_LOCATION = "HKEY_LOCAL_MACHINE\\SOFTWARE\\Mivolin\\RMS.Interface\\TendersWithCashout";
+
+	/// <summary>
+	/// Per-tender cash-out totals, one value per tender Key, written after a successful purchase
+	/// and deleted by the clear hook.
+	/// </summary>
+	public const string CASHOUT_TOTALS_REGISTRY_LOCATION = "HKEY_LOCAL_MACHINE\\SOFTWARE\\Mivolin\\RMS.Interface\\System\\CashoutTotals";
+
+	public const string TOTALS_PROCESSED_REGISTRY_LOCATION = "HKEY_LOCAL_MACHINE\\SOFTWARE\\Mivolin\\RMS.Interface\\System\\TotalsProcessed";
+
+	public const string RMS_RECEIPT_VARIABLE = "HKEY_CURRENT_USER\\SOFTWARE\\Mivolin\\RMS.Interface\\Receipt.Variable.Index";
+
+	public const string RMS_RECEIPT_INCLUDE_ALL = "HKEY_CURRENT_USER\\SOFTWARE\\Mivolin\\RMS.Interface\\Receipt.IncludeAllReceipts";
+
+	[DebuggerNonUserCode()]
+	public RegistryKeysVB()
+	{
+	}
+}

@@ -1,0 +1,24 @@
+using System.Collections.Specialized;
+using System.IO;
+using System.Net;
+
+namespace Mivolin.Common.Network
+{
+    public class TextDownloader : ITextDownloader
+    {
+        public string DownloadText(string url, NameValueCollection extraHeaders)
+        {
+            var requestFactory = new RequestFactory();
+            WebRequest request = requestFactory.BasicRequest(url);
+            if (extraHeaders != null)
+            {
+                request.Headers.Add(extraHeaders);
+            }
+            request.Method = "GET";
+
+            // Trailing CR and LF are stripped, so "OK\r\n" comes back as "OK". The 30-second
+            // timeouts from BasicRequest apply.
+            return new StreamReader(request.GetResponse().GetResponseStream()).ReadToEnd().TrimEnd(new[] { '\r', '\n' });
+        }
+    }
+}
