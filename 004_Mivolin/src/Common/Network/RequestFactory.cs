@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Specialized;
 using System.Net;
+using System.Net.Security;
 using Mivolin.Common.Utility;
 
 namespace Mivolin.Common.Network
@@ -54,11 +55,48 @@ namespace Mivolin.Common.Network
             // Throws UriFormatException for a relative or malformed url.
             var uri = new Uri(url);
 
+            if (checkMivolinDomain)
+            {
+                CheckForHTTPS(uri);
+                CheckForMivolinDomain(uri);
+            }
+
+            ServicePointManager.ServerCertificateValidationCallback = RemoteServerCertificateValidate;
+
             var webRequest = (HttpWebRequest)WebRequest.Create(uri);
             // Servers see the adapter's version on every request.
             webRequest.UserAgent = "MivolinTerminalAdapter/" + MivolinVersion.VersionNumber();
             webRequest.KeepAlive = true;
             return webRequest;
+        }
+
+        private void CheckForMivolinDomain(Uri uri)
+        {
+            if (!(isMivolinDotComDomain(uri) || isMivolinDotCloudDomain(uri)))
+            {
+                throw new WebException("Request must use paygate.example or paygate-cloud.example domain", WebExceptionStatus.SecureChannelFailure);
+            }
+        }
+
+        private bool isMivolinDotCloudDomain(Uri uri)
+        {
+            return uri.Host.EndsWith(".paygate-cloud.example") || uri.Host == "paygate-cloud.example";
+        }
+
+        private bool isMivolinDotComDomain(Uri uri)
+        {
+            return uri.Host.EndsWith(".paygate.example") || uri.Host == "paygate.example";
+        }
+
+        private void CheckForHTTPS(Uri uri)
+        {
+            if (uri.Scheme != "https")
+                throw new WebException("Request must use HTTPS", WebExceptionStatus.SecureChannelFailure);
+        }
+
+        private bool RemoteServerCertificateValidate(object sender, System.Security.Cryptography.X509Certificates.X509Certificate cert, System.Security.Cryptography.X509Certificates.X509Chain chain, SslPolicyErrors error)
+        {
+            return error == SslPolicyErrors.None;
         }
     }
 }

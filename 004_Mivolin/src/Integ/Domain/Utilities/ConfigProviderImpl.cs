@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.Web.UI;
 using Mivolin.Common.Utility;
-using Mivolin.Integ.Domain.RegistryPathsAndConfigsKeys;
 
 
 namespace Mivolin.Integ.Domain.Utilities

@@ -1,11 +1,8 @@
 using System;
 using Mivolin.Common.Utility;
-using Mivolin.Common.Utility.Interfaces;
 using Mivolin.Integ.Domain;
-using Mivolin.Integ.Domain.RegistryPathsAndConfigsKeys;
 using Mivolin.Integ.Domain.Utilities;
 using Mivolin.Integ.Domain.Utilities.TelemetryFactory;
-using Mivolin.Terminal.Adapter.Telemetry.Services;
 
 
 namespace Mivolin.Terminal.Adapter.Telemetry

@@ -53,7 +53,7 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
 
                 // Only the auth headers go on this request; the telemetry itself travels in the
                 // body.
-                var webRequest = _requestFactory.BasicRequest(_telemetryUrl, useHttps: true, headers: authHeaders);
+                var webRequest = _requestFactory.BasicRequest(_telemetryUrl, checkMivolinDomain: true, extraHeaders: authHeaders);
                 // ContentLength must be set before the request stream is written, and must equal
                 // the exact byte count written to it.
                 webRequest.ContentLength = dataStream.Length;
@@ -128,7 +128,7 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
         private bool ReportTelemetryPostFailure(System.Exception exception, string reportUrl, string failedUrl)
         {
             var httpStatus = GetHttpStatusForFailedDownload(exception);
-            var request = _requestFactory.BasicRequest(reportUrl, useHttps: true, headers: _updaterTelemetry.GetTelemetryDataAsHttpHeaders());
+            var request = _requestFactory.BasicRequest(reportUrl, checkMivolinDomain: true, extraHeaders: _updaterTelemetry.GetTelemetryDataAsHttpHeaders());
             request.Method = "POST";
             request.ContentLength = 0;
             request.Headers.Add("Error-Class", exception.GetType().Name);

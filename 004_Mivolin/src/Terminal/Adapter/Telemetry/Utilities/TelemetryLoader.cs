@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Mivolin.Common.Exceptions;
 using Mivolin.Common.Settings;
 using Mivolin.Common.Utility;
 using Mivolin.Integ.Domain;

@@ -1,0 +1,6 @@
+namespace Mivolin.Integ.Domain.Utilities
+{
+    public interface IUploadLogsResult
+    {
+    }
+}

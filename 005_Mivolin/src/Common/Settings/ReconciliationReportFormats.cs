@@ -1,8 +1,0 @@
-namespace Mivolin.Common.Settings
-{
-    public class ReconciliationReportFormats
-    {
-        public static readonly string TEXT = "txt";
-        public static readonly string XML = "xml";
-    }
-}

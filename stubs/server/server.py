@@ -1,0 +1,225 @@
+#!/usr/bin/env python3
+"""Stand-in for the product's HTTPS servers, reached as the programs' HTTP proxy.
+
+How it is reached: Mono sends every request through http_proxy (http://127.0.0.1:PORT), HTTPS as
+CONNECT host:443. The stand-in answers the CONNECT, ends TLS itself with a certificate for the host
+signed by its own CA (DATA/ca/ca.pem, trusted for Mono with `cert-sync --user`), and serves the
+request inside. No URL in the code or the settings changes, and nothing leaves the machine.
+
+What it keeps, for runs and tests to read (DATA is the folder given with --data):
+  DATA/received/NNNN-<endpoint>.json   one per request: method, host, path, headers, body
+  DATA/received/files/<name>           each file uploaded in a multipart body
+How it is told to fail: a line "<endpoint>" or "<endpoint> <status>" in DATA/fail makes that
+endpoint answer the status (500 when none is given) until the line is removed.
+
+Endpoints (name: method path, on any of the product's hosts):
+  telemetry: PUT /telemetry        JSON body and X-Mivolin-Mids/Tids/Keys headers; 401 without the
+                                   headers, 400 for a body that is not a JSON object
+  logupload: POST /logupload       multipart/form-data with one zip file; 400 otherwise
+"""
+import argparse
+import email.parser
+import email.policy
+import io
+import itertools
+import json
+import os
+import re
+import ssl
+import subprocess
+import sys
+import tempfile
+import threading
+import zipfile
+from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
+from urllib.parse import urlsplit
+
+DATA = None
+COUNTER = itertools.count(1)
+LOCK = threading.Lock()
+CONTEXTS = {}
+
+
+def make_ca(folder):
+    """Creates the CA once; later starts reuse it."""
+    os.makedirs(folder, exist_ok=True)
+    key, pem = os.path.join(folder, 'ca.key'), os.path.join(folder, 'ca.pem')
+    if not os.path.exists(pem):
+        subprocess.run(['openssl', 'req', '-x509', '-newkey', 'rsa:2048', '-nodes', '-days', '3650',
+                        '-keyout', key, '-out', pem, '-subj', '/CN=Mivolin stand-in CA'],
+                       check=True, capture_output=True)
+    return key, pem
+
+
+def context_for(host):
+    """A TLS server context with a certificate for host, signed by the stand-in CA."""
+    with LOCK:
+        if host in CONTEXTS:
+            return CONTEXTS[host]
+        folder = os.path.join(DATA, 'ca')
+        ca_key, ca_pem = make_ca(folder)
+        key, csr, crt = (os.path.join(folder, host + ext) for ext in ('.key', '.csr', '.crt'))
+        if not os.path.exists(crt):
+            subprocess.run(['openssl', 'req', '-new', '-newkey', 'rsa:2048', '-nodes', '-keyout', key,
+                            '-out', csr, '-subj', '/CN=' + host], check=True, capture_output=True)
+            with tempfile.NamedTemporaryFile('w', suffix='.ext', delete=False) as ext:
+                ext.write('subjectAltName=DNS:%s\nextendedKeyUsage=serverAuth\n' % host)
+            subprocess.run(['openssl', 'x509', '-req', '-in', csr, '-CA', ca_pem, '-CAkey', ca_key,
+                            '-CAcreateserial', '-days', '825', '-sha256', '-out', crt, '-extfile', ext.name],
+                           check=True, capture_output=True)
+            os.unlink(ext.name)
+        context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
+        context.load_cert_chain(crt, key)
+        CONTEXTS[host] = context
+        return context
+
+
+def failing_status(endpoint):
+    try:
+        with open(os.path.join(DATA, 'fail')) as lines:
+            for line in lines:
+                parts = line.split()
+                if parts and parts[0] == endpoint:
+                    return int(parts[1]) if len(parts) > 1 else 500
+    except FileNotFoundError:
+        pass
+    return None
+
+
+def keep(endpoint, request, body, **extra):
+    received = os.path.join(DATA, 'received')
+    os.makedirs(received, exist_ok=True)
+    record = {'endpoint': endpoint, 'method': request.command, 'host': request.host,
+              'path': request.path_only, 'headers': dict(request.headers.items()),
+              'body': body.decode('utf-8', 'replace')}
+    record.update(extra)
+    name = '%04d-%s.json' % (next(COUNTER), endpoint)
+    with open(os.path.join(received, name), 'w') as out:
+        json.dump(record, out, indent=1)
+
+
+def multipart_files(request, body):
+    message = email.parser.BytesParser(policy=email.policy.HTTP).parsebytes(
+        b'Content-Type: ' + request.headers.get('Content-Type', '').encode() + b'\r\n\r\n' + body)
+    if not message.is_multipart():
+        return []
+    return [(part.get_filename(), part.get_payload(decode=True))
+            for part in message.iter_parts() if part.get_filename()]
+
+
+def telemetry(request, body):
+    if not all(request.headers.get('X-Mivolin-' + name) for name in ('Mids', 'Tids', 'Keys')):
+        return 401, b'missing auth headers', {}
+    try:
+        document = json.loads(body)
+    except ValueError:
+        return 400, b'body is not JSON', {}
+    if not isinstance(document, dict):
+        return 400, b'body is not a JSON object', {}
+    return 200, b'OK', {'json': document}
+
+
+def logupload(request, body):
+    files = multipart_files(request, body)
+    if len(files) != 1 or not zipfile.is_zipfile(io.BytesIO(files[0][1])):
+        return 400, b'expected one zip file', {}
+    name, content = files[0]
+    folder = os.path.join(DATA, 'received', 'files')
+    os.makedirs(folder, exist_ok=True)
+    with open(os.path.join(folder, os.path.basename(name)), 'wb') as out:
+        out.write(content)
+    entries = zipfile.ZipFile(io.BytesIO(content)).namelist()
+    return 200, b'OK', {'file': os.path.basename(name), 'entries': entries}
+
+
+PRODUCT_HOST = r'(.+\.)?(paygate|paygate-cloud)\.example'
+ROUTES = [
+    ('telemetry', 'PUT', PRODUCT_HOST, r'/telemetry', telemetry),
+    ('logupload', 'POST', PRODUCT_HOST, r'/logupload', logupload),
+]
+
+
+class Handler(BaseHTTPRequestHandler):
+    protocol_version = 'HTTP/1.1'
+
+    def __init__(self, *args, tls_host=None, **kwargs):
+        self.tls_host = tls_host
+        super().__init__(*args, **kwargs)
+
+    def log_message(self, format, *args):
+        sys.stderr.write('stand-in: %s %s\n' % (getattr(self, 'host', '-'), format % args))
+
+    def do_CONNECT(self):
+        host = self.path.split(':')[0]
+        self.send_response(200, 'Connection established')
+        self.end_headers()
+        self.wfile.flush()
+        try:
+            tls = context_for(host).wrap_socket(self.connection, server_side=True)
+            Handler(tls, self.client_address, self.server, tls_host=host)
+        except (ssl.SSLError, OSError) as error:
+            sys.stderr.write('stand-in: TLS with %s failed: %s\n' % (host, error))
+        self.close_connection = True
+
+    def read_body(self):
+        if self.headers.get('Transfer-Encoding', '').lower() == 'chunked':
+            body = b''
+            while True:
+                size = int(self.rfile.readline().split(b';')[0], 16)
+                chunk = self.rfile.read(size + 2)[:size]
+                if size == 0:
+                    return body
+                body += chunk
+        return self.rfile.read(int(self.headers.get('Content-Length') or 0))
+
+    def serve(self):
+        url = urlsplit(self.path)
+        self.host = self.tls_host or url.hostname or self.headers.get('Host', '').split(':')[0]
+        self.path_only = url.path if url.scheme else self.path.split('?')[0]
+        self.query = url.query
+        body = self.read_body()
+        for name, method, host, path, handler in ROUTES:
+            if self.command == method and re.fullmatch(host, self.host) and re.fullmatch(path, self.path_only):
+                status = failing_status(name)
+                extra = {}
+                if status is None:
+                    status, answer, extra = handler(self, body)
+                    headers = extra.pop('headers', {})
+                else:
+                    answer, headers = b'failing as told', {}
+                keep(name, self, body, status=status, **extra)
+                return self.answer(status, answer, headers)
+        keep('unknown', self, body, status=404)
+        self.answer(404, b'no such endpoint', {})
+
+    def answer(self, status, body, headers):
+        self.send_response(status)
+        for name, value in headers.items():
+            self.send_header(name, value)
+        self.send_header('Content-Length', str(len(body)))
+        self.end_headers()
+        self.wfile.write(body)
+
+    do_GET = do_POST = do_PUT = do_HEAD = do_DELETE = serve
+
+
+def main():
+    global DATA
+    parser = argparse.ArgumentParser(description=__doc__.split('\n')[0])
+    parser.add_argument('--port', type=int, default=8399)
+    parser.add_argument('--data', required=True)
+    parser.add_argument('--make-ca', action='store_true', help='only create the CA and print its path')
+    args = parser.parse_args()
+    DATA = os.path.abspath(args.data)
+    _, pem = make_ca(os.path.join(DATA, 'ca'))
+    if args.make_ca:
+        print(pem)
+        return
+    server = ThreadingHTTPServer(('127.0.0.1', args.port), Handler)
+    server.daemon_threads = True
+    print('stand-in: serving on 127.0.0.1:%d, data in %s' % (args.port, DATA), flush=True)
+    server.serve_forever()
+
+
+if __name__ == '__main__':
+    main()
