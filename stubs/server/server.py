@@ -41,12 +41,13 @@ CONTEXTS = {}
 
 
 def make_ca(folder):
-    """Creates the CA once; later starts reuse it."""
+    """Creates the CA once; later starts reuse it. Each CA's name is its own, since Mono's trust
+    store files certificates by their subject."""
     os.makedirs(folder, exist_ok=True)
     key, pem = os.path.join(folder, 'ca.key'), os.path.join(folder, 'ca.pem')
     if not os.path.exists(pem):
         subprocess.run(['openssl', 'req', '-x509', '-newkey', 'rsa:2048', '-nodes', '-days', '3650',
-                        '-keyout', key, '-out', pem, '-subj', '/CN=Mivolin stand-in CA'],
+                        '-keyout', key, '-out', pem, '-subj', '/CN=Mivolin stand-in CA ' + os.urandom(4).hex()],
                        check=True, capture_output=True)
     return key, pem
 
