@@ -16,6 +16,22 @@ Endpoints (name: method path, on any of the product's hosts):
   telemetry: PUT /telemetry        JSON body and X-Mivolin-Mids/Tids/Keys headers; 401 without the
                                    headers, 400 for a body that is not a JSON object
   logupload: POST /logupload       multipart/form-data with one zip file; 400 otherwise
+The release: DATA/release holds the latest version (for example 1.0.1); an empty or missing file
+means nothing is released. While DATA/broken exists, every installer served is empty.
+  version: GET /MivolinTerminalAdapter/version.txt    the latest version as text; 404 when none
+  updatepage: GET /update_success*.html               the updater's connectivity check page
+  failurepage: GET /update_failure*.html              where a failed connectivity check is told
+  installer: GET integrationdownloads.example/MivolinTerminalAdapter/<version>/<msi>
+                                   the latest version's Installer(MivolinTerminalAdapter).msi or
+                                   Installer(MivolinUpdateManagement).msi; 404 otherwise
+Update management (each needs the auth headers, 401 without):
+  release: GET /release?ttaId=ID   200 with headers Location (the MSI) and ReleaseName
+                                   (TTA-<version>); 404 when nothing is released
+  releasemsi: GET /releases/<version>/Installer(MivolinTerminalAdapter).msi
+  umtelemetry: POST /telemetry     the updater's telemetry as a form
+  deploymentinfo: POST /deploymentInfo      form ttaId, releaseName, installerExitCode
+  msidownloadfailed: POST /msiDownloadFailed  form ttaId, releaseName, httpStatus, downloadUrl
+  failure: POST /tta_update_management_failure.html   error details in headers
 """
 import argparse
 import email.parser
@@ -32,7 +48,7 @@ import tempfile
 import threading
 import zipfile
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
-from urllib.parse import urlsplit
+from urllib.parse import parse_qs, unquote, urlsplit
 
 DATA = None
 COUNTER = itertools.count(1)
@@ -133,10 +149,93 @@ def logupload(request, body):
     return 200, b'OK', {'file': os.path.basename(name), 'entries': entries}
 
 
+MSI_NAMES = ('Installer(MivolinTerminalAdapter).msi', 'Installer(MivolinUpdateManagement).msi')
+
+
+def latest_version():
+    try:
+        with open(os.path.join(DATA, 'release')) as release:
+            return release.read().strip() or None
+    except FileNotFoundError:
+        return None
+
+
+def msi_package(version):
+    """An MSI as msiexec sees it: an OLE compound document, or nothing while DATA/broken exists."""
+    if os.path.exists(os.path.join(DATA, 'broken')):
+        return b''
+    return bytes.fromhex('d0cf11e0a1b11ae1') + ('stand-in package %s' % version).encode().ljust(504, b'\0')
+
+
+def authorised(request):
+    return all(request.headers.get('X-Mivolin-' + name) for name in ('Mids', 'Tids', 'Keys'))
+
+
+def form(body):
+    return {key: values[0] for key, values in parse_qs(body.decode('ascii', 'replace')).items()}
+
+
+def version(request, body):
+    latest = latest_version()
+    return (200, latest.encode(), {}) if latest else (404, b'no release', {})
+
+
+def page(request, body):
+    return 200, b'OK', {}
+
+
+def installer(request, body):
+    match = re.fullmatch(r'/MivolinTerminalAdapter/([^/]+)/([^/]+)', unquote(request.path_only))
+    if not match or match.group(1) != latest_version() or match.group(2) not in MSI_NAMES:
+        return 404, b'no such installer', {}
+    return 200, msi_package(match.group(1)), {}
+
+
+def release(request, body):
+    if not authorised(request):
+        return 401, b'missing auth headers', {}
+    latest = latest_version()
+    if not latest or not parse_qs(request.query).get('ttaId'):
+        return 404, b'no release', {}
+    location = 'https://%s/releases/%s/%s' % (request.host, latest, MSI_NAMES[0])
+    return 200, b'', {'headers': {'Location': location, 'ReleaseName': 'TTA-' + latest}}
+
+
+def release_msi(request, body):
+    if unquote(request.path_only) != '/releases/%s/%s' % (latest_version(), MSI_NAMES[0]):
+        return 404, b'no such release', {}
+    return 200, msi_package(latest_version()), {}
+
+
+def form_post(*required):
+    def handler(request, body):
+        if not authorised(request):
+            return 401, b'missing auth headers', {}
+        fields = form(body)
+        if any(not fields.get(name) for name in required):
+            return 400, b'missing form fields', {'form': fields}
+        return 200, b'OK', {'form': fields}
+    return handler
+
+
+def failure(request, body):
+    return 200, b'OK', {}
+
+
 PRODUCT_HOST = r'(.+\.)?(paygate|paygate-cloud)\.example'
 ROUTES = [
     ('telemetry', 'PUT', PRODUCT_HOST, r'/telemetry', telemetry),
     ('logupload', 'POST', PRODUCT_HOST, r'/logupload', logupload),
+    ('version', 'GET', PRODUCT_HOST, r'/MivolinTerminalAdapter/version\.txt', version),
+    ('updatepage', 'GET', PRODUCT_HOST, r'/update_success(2020)?\.html', page),
+    ('failurepage', 'GET', PRODUCT_HOST, r'/update_failure(2020)?\.html', page),
+    ('installer', 'GET', r'integrationdownloads\.example', r'/MivolinTerminalAdapter/.+', installer),
+    ('release', 'GET', PRODUCT_HOST, r'/release', release),
+    ('releasemsi', 'GET', PRODUCT_HOST, r'/releases/.+', release_msi),
+    ('umtelemetry', 'POST', PRODUCT_HOST, r'/telemetry', form_post('ttaId')),
+    ('deploymentinfo', 'POST', PRODUCT_HOST, r'/deploymentInfo', form_post('ttaId', 'releaseName', 'installerExitCode')),
+    ('msidownloadfailed', 'POST', PRODUCT_HOST, r'/msiDownloadFailed', form_post('ttaId', 'releaseName')),
+    ('failure', 'POST', PRODUCT_HOST, r'/tta_update_management_failure\.html', failure),
 ]
 
 

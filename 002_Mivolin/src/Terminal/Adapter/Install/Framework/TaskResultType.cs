@@ -1,0 +1,10 @@
+namespace Mivolin.Terminal.Adapter.Install.Framework
+{
+    public enum TaskResultType
+    {
+        Success,
+        Error,
+        Warning,
+        Stop
+    }
+}
