@@ -17,7 +17,8 @@ Endpoints (name: method path, on any of the product's hosts):
                                    headers, 400 for a body that is not a JSON object
   logupload: POST /logupload       multipart/form-data with one zip file; 400 otherwise
 The release: DATA/release holds the latest version (for example 1.0.1); an empty or missing file
-means nothing is released. While DATA/broken exists, every installer served is empty.
+means nothing is released. The update management server withholds it from each ttaId listed in
+DATA/withheld, one a line. While DATA/broken exists, every installer served is empty.
   version: GET /MivolinTerminalAdapter/version.txt    the latest version as text; 404 when none
   updatepage: GET /update_success*.html               the updater's connectivity check page
   failurepage: GET /update_failure*.html              where a failed connectivity check is told
@@ -26,7 +27,7 @@ means nothing is released. While DATA/broken exists, every installer served is e
                                    Installer(MivolinUpdateManagement).msi; 404 otherwise
 Update management (each needs the auth headers, 401 without):
   release: GET /release?ttaId=ID   200 with headers Location (the MSI) and ReleaseName
-                                   (TTA-<version>); 404 when nothing is released
+                                   (TTA-<version>); 404 when nothing is released to the ttaId
   releasemsi: GET /releases/<version>/Installer(MivolinTerminalAdapter).msi
   umtelemetry: POST /telemetry     the updater's telemetry as a form
   deploymentinfo: POST /deploymentInfo      form ttaId, releaseName, installerExitCode
@@ -160,6 +161,14 @@ def latest_version():
         return None
 
 
+def withheld():
+    try:
+        with open(os.path.join(DATA, 'withheld')) as lines:
+            return {line.strip() for line in lines}
+    except FileNotFoundError:
+        return set()
+
+
 def msi_package(version):
     """An MSI as msiexec sees it: an OLE compound document, or nothing while DATA/broken exists."""
     if os.path.exists(os.path.join(DATA, 'broken')):
@@ -195,7 +204,8 @@ def release(request, body):
     if not authorised(request):
         return 401, b'missing auth headers', {}
     latest = latest_version()
-    if not latest or not parse_qs(request.query).get('ttaId'):
+    tta_id = parse_qs(request.query).get('ttaId', [''])[0]
+    if not latest or not tta_id or tta_id in withheld():
         return 404, b'no release', {}
     location = 'https://%s/releases/%s/%s' % (request.host, latest, MSI_NAMES[0])
     return 200, b'', {'headers': {'Location': location, 'ReleaseName': 'TTA-' + latest}}
