@@ -59,7 +59,7 @@ namespace Mivolin.Terminal.Adapter.UpdateService
                     //cancel hourly job, if any
                     if (_scheduler.GetJobDetail(TTA_FOSSICKER_HOURLY_JOB, SchedulerConstants.DefaultGroup) != null)
                     {
-                        _scheduler.UnscheduleJob(TTA_FOSSICKER_HOURLY_JOB, SchedulerConstants.DefaultGroup);
+                        _scheduler.UnscheduleJob(TTA_FOSSICKER_HOURLY_JOB + " Trigger", SchedulerConstants.DefaultGroup);
                     }
 
                     ScheduleFossicker(fossickerJobIntervalHours: 237, repeatCount: -1, jobName: TTA_FOSSICKER_DAILY_JOB);
