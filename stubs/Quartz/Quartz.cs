@@ -110,7 +110,7 @@ namespace Quartz
 
     public interface IScheduler
     {
-        DateTime ScheduleJob(JobDetail jobDetail, Trigger trigger);
+        void ScheduleJob(JobDetail jobDetail, Trigger trigger);
         JobDetail GetJobDetail(string jobName, string groupName);
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace Quartz.Impl
 
         public bool IsShutdown { get; private set; }
 
-        public DateTime ScheduleJob(JobDetail jobDetail, Trigger trigger)
+        public void ScheduleJob(JobDetail jobDetail, Trigger trigger)
         {
             lock (_lock)
             {
@@ -170,7 +170,6 @@ namespace Quartz.Impl
                     throw new SchedulerException("Job '" + jobDetail.Name + "' already exists.");
                 _jobs.Add(Key(jobDetail.Name, jobDetail.Group), jobDetail);
                 _triggers.Add(new KeyValuePair<Trigger, JobDetail>(trigger, jobDetail));
-                return trigger.NextFireTimeUtc ?? trigger.StartTimeUtc;
             }
         }
 

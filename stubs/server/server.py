@@ -228,10 +228,6 @@ def form_post(*required):
     return handler
 
 
-def failure(request, body):
-    return 200, b'OK', {}
-
-
 PRODUCT_HOST = r'(.+\.)?(paygate|paygate-cloud)\.example'
 ROUTES = [
     ('telemetry', 'PUT', PRODUCT_HOST, r'/telemetry', telemetry),
@@ -245,7 +241,7 @@ ROUTES = [
     ('umtelemetry', 'POST', PRODUCT_HOST, r'/telemetry', form_post('ttaId')),
     ('deploymentinfo', 'POST', PRODUCT_HOST, r'/deploymentInfo', form_post('ttaId', 'releaseName', 'installerExitCode')),
     ('msidownloadfailed', 'POST', PRODUCT_HOST, r'/msiDownloadFailed', form_post('ttaId', 'releaseName')),
-    ('failure', 'POST', PRODUCT_HOST, r'/tta_update_management_failure\.html', failure),
+    ('failure', 'POST', PRODUCT_HOST, r'/tta_update_management_failure\.html', page),
 ]
 
 

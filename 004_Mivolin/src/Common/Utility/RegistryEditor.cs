@@ -41,7 +41,7 @@ namespace Mivolin.Common.Utility
 
         public bool KeyExists(string key)
         {
-            using (var registryKey = OpenKey(key, false))
+            using (var registryKey = OpenKey(key))
             {
                 return registryKey != null;
             }
@@ -49,7 +49,7 @@ namespace Mivolin.Common.Utility
 
         public bool KeyExists(string key, string valueName)
         {
-            using (var registryKey = OpenKey(key, false))
+            using (var registryKey = OpenKey(key))
             {
                 return registryKey != null && registryKey.GetValue(valueName) != null;
             }
@@ -68,7 +68,7 @@ namespace Mivolin.Common.Utility
         public Dictionary<string, string> GetRegistryValues(string key)
         {
             var values = new Dictionary<string, string>();
-            using (var registryKey = OpenKey(key, false))
+            using (var registryKey = OpenKey(key))
             {
                 if (registryKey != null)
                 {
@@ -94,7 +94,7 @@ namespace Mivolin.Common.Utility
 
         public string[] GetSubKeys(string key)
         {
-            using (var registryKey = OpenKey(key, false))
+            using (var registryKey = OpenKey(key))
             {
                 return registryKey == null ? new string[0] : registryKey.GetSubKeyNames();
             }
@@ -131,11 +131,11 @@ namespace Mivolin.Common.Utility
         [DllImport("advapi32.dll", CharSet = CharSet.Unicode)]
         private static extern int RegUnLoadKey(uint hKey, string lpSubKey);
 
-        private static RegistryKey OpenKey(string key, bool writable)
+        private static RegistryKey OpenKey(string key)
         {
             var root = RootOf(key);
             var subKey = SubKeyPart(key);
-            return subKey.Length == 0 ? root : root.OpenSubKey(subKey, writable);
+            return subKey.Length == 0 ? root : root.OpenSubKey(subKey);
         }
 
         private static RegistryKey RootOf(string key)
@@ -146,8 +146,6 @@ namespace Mivolin.Common.Utility
                 case "HKEY_LOCAL_MACHINE": return Registry.LocalMachine;
                 case "HKEY_CURRENT_USER": return Registry.CurrentUser;
                 case "HKEY_USERS": return Registry.Users;
-                case "HKEY_CLASSES_ROOT": return Registry.ClassesRoot;
-                case "HKEY_CURRENT_CONFIG": return Registry.CurrentConfig;
                 default: throw new ArgumentException("Unknown registry hive in " + key);
             }
         }

@@ -7,14 +7,13 @@ namespace Mivolin.Integ.Domain.Utilities
 {
     public class WebRequestHelper : IWebRequestHelper
     {
-        private readonly IMivolinConfigurationProvider _config;
-        private readonly IRequestFactory _requestFactory;
         private readonly ILogUploadRequestFactory _logUploadRequestFactory = new LogUploadRequestFactory();
 
+        /// <summary>
+        /// The upload builds its own multipart request, so neither argument is needed for it.
+        /// </summary>
         public WebRequestHelper(IMivolinConfigurationProvider config, IRequestFactory requestFactory)
         {
-            _config = config;
-            _requestFactory = requestFactory;
         }
 
         public void PostFileWebRequest(string url, FileInfo file)
