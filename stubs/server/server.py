@@ -33,6 +33,30 @@ Update management (each needs the auth headers, 401 without):
   deploymentinfo: POST /deploymentInfo      form ttaId, releaseName, installerExitCode
   msidownloadfailed: POST /msiDownloadFailed  form ttaId, releaseName, httpStatus, downloadUrl
   failure: POST /tta_update_management_failure.html   error details in headers
+Integration server and terminal (a server that drives a device: a plain stand-in). Requests go
+to /terminals/<mid>/<tid>/... on the product's hosts with a Terminal-Key header (401 without) and
+are answered with the transaction as XML, element names as Mivolin.Integ.Domain.Transaction's
+properties (ID, Status IN_PROGRESS|COMPLETE, Result APPROVED|DECLINED|CANCELLED, Messages,
+Question, Receipts, ExtraData, EasyclaimStatusCode, Healthpoint*); 400 with it for bad values.
+  transaction: POST .../transactions   a form with transactionType and its values:
+    PURCHASE amount cashout [additionalData] [askQuestions], REFUND amount: cents; an amount
+      ending in 51 cents is declined. additionalData {"enableSurcharge":true} puts
+      <surchargeAmount> (1.5%) in ExtraData. With askQuestions=True a purchase waits with the
+      question SIGNATURE OK? (Yes/No); otherwise it completes at once with messages and a receipt.
+    HEALTHPOINT_CLAIM|HEALTHPOINT_REBATE_ESTIMATE serviceType providerId claimItemCount claimTotal
+      payload (healthpoint-claim-items XML): the fund pays 60% of each item; a count or total that
+      does not match the items is declined (E2). A claim's HealthpointTransactionID is its ref tag.
+    HEALTHPOINT_CANCEL ... refTag: cancels that claim once; 404 for an unknown ref tag.
+    EASYCLAIM_BULK_BILL payload rightsAssigned, EASYCLAIM_PART_PAID|EASYCLAIM_FULLY_PAID payload:
+      status code 0000; 9105 declined when rights are not assigned; 400 with 9202 for a payload
+      that is not that claim type's XML (accountPaidInd N for part paid, Y for fully paid).
+  answer: POST .../transactions/<id>/answer   answer=Yes|No, for a waiting transaction (409 if
+                                   none); No declines
+  cancel: POST .../transactions/<id>/cancel   cancels a waiting transaction (409 if none)
+  altpayment: POST api.payments.example/payments/pay/v1/terminals/<mid>/<tid>/<type>/purchase|refund
+                                   JSON {amountInCents, buyerRequestCode|originalTransactionId},
+                                   answered with the transaction as JSON; a refund needs the ID of
+                                   an earlier purchase of that type, else it is declined
 """
 import argparse
 import email.parser
@@ -47,7 +71,9 @@ import subprocess
 import sys
 import tempfile
 import threading
+import xml.etree.ElementTree as ET
 import zipfile
+from datetime import datetime
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import parse_qs, unquote, urlsplit
 
@@ -55,6 +81,7 @@ DATA = None
 COUNTER = itertools.count(1)
 LOCK = threading.Lock()
 CONTEXTS = {}
+TERMINAL_LOCK = threading.Lock()
 
 
 def make_ca(folder):
@@ -228,7 +255,196 @@ def form_post(*required):
     return handler
 
 
+TRANSACTIONS = {}
+HEALTHPOINT_CLAIMS = set()
+TRANSACTION_IDS = itertools.count(1)
+
+
+def new_transaction(**values):
+    transaction = {'ID': 'TX%06d' % next(TRANSACTION_IDS), 'Status': 'COMPLETE', 'Messages': [],
+                   'Receipts': []}
+    transaction.update(values)
+    TRANSACTIONS[transaction['ID']] = transaction
+    return transaction
+
+
+def transaction_xml(transaction):
+    root = ET.Element('Transaction')
+    for name, value in transaction.items():
+        if name.startswith('_') or value is None:
+            continue
+        element = ET.SubElement(root, name)
+        if name in ('Messages', 'Receipts'):
+            for text in value:
+                ET.SubElement(ET.SubElement(element, name[:-1]), 'Text').text = text
+        elif name == 'HealthpointMessages':
+            for text in value:
+                ET.SubElement(element, 'string').text = text
+        elif name == 'Question':
+            ET.SubElement(element, 'Text').text = value['Text']
+            answers = ET.SubElement(element, 'Answers')
+            for answer in value['Answers']:
+                ET.SubElement(answers, 'string').text = answer
+        else:
+            element.text = str(value)
+    return ET.tostring(root, encoding='utf-8')
+
+
+def dollars(cents):
+    return '$%d.%02d' % divmod(int(cents), 100)
+
+
+def complete(transaction, result):
+    values = transaction['_request']
+    transaction.update(Status='COMPLETE', Result=result, Question=None)
+    transaction['Messages'].append(result)
+    lines = ['MIVOLIN STAND-IN TERMINAL', values['transactionType'], 'AMOUNT   ' + dollars(values['amount'])]
+    if int(values.get('cashout') or 0):
+        lines.append('CASHOUT  ' + dollars(values['cashout']))
+    if transaction.get('ExtraData'):
+        lines.append('SURCHARGE ' + dollars(re.sub(r'\D', '', transaction['ExtraData'])))
+    transaction['Receipts'].append('\n'.join(lines + [result, 'REF ' + transaction['ID']]))
+    return transaction
+
+
+def card_transaction(values):
+    try:
+        amount, cashout = int(values['amount']), int(values.get('cashout') or 0)
+        additional = json.loads(values.get('additionalData') or '{}')
+    except (KeyError, ValueError):
+        return 400, {'Status': 'COMPLETE', 'Result': 'DECLINED', 'Messages': ['INVALID REQUEST']}
+    transaction = new_transaction(_request=values, Messages=['PRESENT CARD', 'PROCESSING'])
+    if additional.get('enableSurcharge'):
+        transaction['ExtraData'] = '<surchargeAmount>%d</surchargeAmount>' % round(amount * 0.015)
+    if values['transactionType'] == 'PURCHASE' and values.get('askQuestions') == 'True':
+        transaction.update(Status='IN_PROGRESS', Question={'Text': 'SIGNATURE OK?', 'Answers': ['Yes', 'No']})
+        return 200, transaction
+    return 200, complete(transaction, 'DECLINED' if amount % 100 == 51 else 'APPROVED')
+
+
+def healthpoint(values):
+    kind = values['transactionType']
+    now = datetime.now().strftime('%Y%m%d%H%M%S')
+    transaction = new_transaction(HealthpointProviderId=values.get('providerId'), HealthpointServiceType=values.get('serviceType'),
+                                  HealthpointTerminalDateTime=now, HealthpointTransactionDateTime=now)
+    try:
+        items = ET.fromstring(values['payload'].encode()).findall('claim-item')
+        amounts = [int(item.findtext('claim-amount')) for item in items]
+        count, total = int(values['claimItemCount']), int(values['claimTotal'])
+    except (KeyError, ValueError, TypeError, ET.ParseError):
+        transaction.update(Result='DECLINED', HealthpointErrorCode='E1', HealthpointErrorDescription='CLAIM ITEMS NOT VALID')
+        return 400, transaction
+    if kind == 'HEALTHPOINT_CANCEL':
+        if values.get('refTag') not in HEALTHPOINT_CLAIMS:
+            transaction.update(Result='DECLINED', HealthpointErrorCode='E4', HealthpointErrorDescription='NO CLAIM WITH THIS REF TAG')
+            return 404, transaction
+        HEALTHPOINT_CLAIMS.discard(values['refTag'])
+        transaction.update(Result='APPROVED', HealthpointTransactionID=values['refTag'], HealthpointVoidResponseCode='00',
+                           Messages=['CLAIM CANCELLED'])
+        return 200, transaction
+    if len(amounts) != count or sum(amounts) != total:
+        transaction.update(Result='DECLINED', HealthpointErrorCode='E2',
+                           HealthpointErrorDescription='ITEM COUNT OR TOTAL DOES NOT MATCH THE ITEMS', Messages=['CLAIM DECLINED'])
+        return 200, transaction
+    benefits = [amount * 60 // 100 for amount in amounts]
+    claim_items = ''.join('<claim-item><claim-amount>%d</claim-amount><benefit-amount>%d</benefit-amount></claim-item>' % pair
+                          for pair in zip(amounts, benefits))
+    transaction.update(Result='APPROVED', HealthpointTransactionID='HP' + transaction['ID'][2:],
+                       HealthpointTotalAmount=sum(benefits), HealthpointGapAmount=total - sum(benefits),
+                       HealthpointMemberNumber=items[0].findtext('patient-id') if items else '',
+                       HealthpointClaimItems=claim_items, HealthpointPhfResponseCode='00',
+                       HealthpointPhfResponseCodeDescription='APPROVED', HealthpointHealthFundName='STAND-IN HEALTH FUND',
+                       HealthpointHealthFundIdentifyingDigits='610000', HealthpointSettlementDateTime=now[:8],
+                       HealthpointMessages=['BENEFIT ' + dollars(sum(benefits)), 'GAP ' + dollars(total - sum(benefits))],
+                       Messages=['SWIPE MEMBER CARD', 'CLAIM APPROVED'])
+    if kind == 'HEALTHPOINT_CLAIM':
+        HEALTHPOINT_CLAIMS.add(transaction['HealthpointTransactionID'])
+    else:
+        transaction['HealthpointFreeText'] = 'ESTIMATE ONLY'
+    return 200, transaction
+
+
+EASYCLAIM_TYPES = {'EASYCLAIM_BULK_BILL': ('bulkBilleClaimingRequest', None),
+                   'EASYCLAIM_PART_PAID': ('patienteClaimingRequest', 'N'),
+                   'EASYCLAIM_FULLY_PAID': ('patienteClaimingRequest', 'Y')}
+
+
+def easyclaim(values):
+    root_name, paid = EASYCLAIM_TYPES[values['transactionType']]
+    try:
+        root = ET.fromstring(values.get('payload', '').encode())
+        claim = root.find('claim') if root.tag.endswith('}' + root_name) else None
+    except ET.ParseError:
+        claim = None
+    if claim is None or (paid and claim.get('accountPaidInd') != paid):
+        return 400, new_transaction(Result='DECLINED', EasyclaimStatusCode='9202', Messages=['CLAIM REJECTED'])
+    if paid is None and values.get('rightsAssigned') != 'True':
+        return 200, new_transaction(Result='DECLINED', EasyclaimStatusCode='9105', Messages=['RIGHTS NOT ASSIGNED'])
+    return 200, new_transaction(Result='APPROVED', EasyclaimStatusCode='0000', Messages=['MEDICARE CLAIM ACCEPTED'])
+
+
+def transaction(request, body):
+    if not request.headers.get('Terminal-Key'):
+        return 401, b'missing Terminal-Key', {}
+    values = form(body)
+    kind = values.get('transactionType', '')
+    with TERMINAL_LOCK:
+        if kind in ('PURCHASE', 'REFUND'):
+            status, answer = card_transaction(values)
+        elif kind.startswith('HEALTHPOINT_'):
+            status, answer = healthpoint(values)
+        elif kind in EASYCLAIM_TYPES:
+            status, answer = easyclaim(values)
+        else:
+            return 400, b'unknown transactionType', {'form': values}
+        return status, transaction_xml(answer), {'form': values}
+
+
+def waiting_transaction(request, body, step):
+    if not request.headers.get('Terminal-Key'):
+        return 401, b'missing Terminal-Key', {}
+    values = form(body)
+    with TERMINAL_LOCK:
+        transaction = TRANSACTIONS.get(request.path_only.split('/')[-2])
+        if transaction is None:
+            return 404, b'no such transaction', {'form': values}
+        if transaction['Status'] != 'IN_PROGRESS':
+            return 409, transaction_xml(transaction), {'form': values}
+        status, answer = step(transaction, values)
+        return status, transaction_xml(answer), {'form': values}
+
+
+def answer_step(transaction, values):
+    if values.get('answer') not in transaction['Question']['Answers']:
+        return 400, transaction
+    approved = values['answer'] == 'Yes' and int(transaction['_request']['amount']) % 100 != 51
+    return 200, complete(transaction, 'APPROVED' if approved else 'DECLINED')
+
+
+def alternative_payment(request, body):
+    if not request.headers.get('Terminal-Key'):
+        return 401, b'missing Terminal-Key', {}
+    payment_type, action = request.path_only.split('/')[-2:]
+    try:
+        values = json.loads(body)
+        amount = int(values['amountInCents'])
+    except (KeyError, ValueError, TypeError):
+        return 400, json.dumps({'Status': 'COMPLETE', 'Result': 'DECLINED', 'Messages': [{'Text': 'INVALID REQUEST'}]}).encode(), {}
+    with TERMINAL_LOCK:
+        result = 'DECLINED' if amount % 100 == 51 else 'APPROVED'
+        if action == 'refund':
+            original = TRANSACTIONS.get(values.get('originalTransactionId'), {})
+            if original.get('_altpayment') != payment_type + '/purchase':
+                result = 'DECLINED'
+        transaction = new_transaction(_altpayment=payment_type + '/' + action, Result=result)
+        receipt = '\n'.join([payment_type.upper() + ' ' + action.upper(), 'AMOUNT   ' + dollars(amount), result, 'REF ' + transaction['ID']])
+        answer = {'ID': transaction['ID'], 'Status': 'COMPLETE', 'Result': result,
+                  'Messages': [{'Text': payment_type.upper() + ' ' + result}], 'Receipts': [{'Text': receipt}]}
+    return 200, json.dumps(answer).encode(), {'json': values}
+
+
 PRODUCT_HOST = r'(.+\.)?(paygate|paygate-cloud)\.example'
+TERMINAL = r'terminals/[^/]+/[^/]+/'
 ROUTES = [
     ('telemetry', 'PUT', PRODUCT_HOST, r'/telemetry', telemetry),
     ('logupload', 'POST', PRODUCT_HOST, r'/logupload', logupload),
@@ -242,6 +458,11 @@ ROUTES = [
     ('deploymentinfo', 'POST', PRODUCT_HOST, r'/deploymentInfo', form_post('ttaId', 'releaseName', 'installerExitCode')),
     ('msidownloadfailed', 'POST', PRODUCT_HOST, r'/msiDownloadFailed', form_post('ttaId', 'releaseName')),
     ('failure', 'POST', PRODUCT_HOST, r'/tta_update_management_failure\.html', page),
+    ('transaction', 'POST', PRODUCT_HOST, '/' + TERMINAL + r'transactions', transaction),
+    ('answer', 'POST', PRODUCT_HOST, '/' + TERMINAL + r'transactions/[^/]+/answer', lambda r, b: waiting_transaction(r, b, answer_step)),
+    ('cancel', 'POST', PRODUCT_HOST, '/' + TERMINAL + r'transactions/[^/]+/cancel',
+     lambda r, b: waiting_transaction(r, b, lambda t, v: (200, complete(t, 'CANCELLED')))),
+    ('altpayment', 'POST', r'api\.payments\.example', r'/payments/pay/v1/' + TERMINAL + r'[^/]+/(purchase|refund)', alternative_payment),
 ]
 
 
