@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using CSharpExample;
+using Xunit;
+
+namespace Mivolin.Tests
+{
+    /// <summary>
+    /// The example POS forms, used through their controls as a person would, against the stand-in.
+    /// </summary>
+    public class ExamplePosTests
+    {
+        public ExamplePosTests()
+        {
+            StandIn.Reset();
+            TerminalAdapterTests.PairThisMachine("M100", "T1", "K-alice");
+        }
+
+        /// <summary>
+        /// Shows the form on its own UI thread, as the program's start does, and closes each message
+        /// box it opens, keeping the box's text.
+        /// </summary>
+        private static void WithForm<T>(Func<T> create, Action<T, List<string>> test) where T : Form
+        {
+            Exception failure = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                    var boxes = new List<string>();
+                    using (var form = create())
+                    using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
+                    {
+                        timer.Tick += (sender, e) =>
+                        {
+                            foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                            {
+                                boxes.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                                box.Close();
+                            }
+                        };
+                        timer.Start();
+                        form.Show();
+                        test(form, boxes);
+                    }
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            if (failure != null)
+                ExceptionDispatchInfo.Capture(failure).Throw();
+        }
+
+        private static void WaitFor(Func<bool> done)
+        {
+            var end = DateTime.Now.AddSeconds(20);
+            while (!done())
+            {
+                Assert.True(DateTime.Now < end, "timed out");
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        private static T Get<T>(Form form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true).Single();
+        }
+
+        private static void Click(Form form, string button)
+        {
+            Get<Button>(form, button).PerformClick();
+        }
+
+        [Fact]
+        public void TheHeadlessFormRunsPurchasesQuestionsCancelsAndAlternativePayments()
+        {
+            WithForm(() => new HeadlessSimulator(), (form, boxes) =>
+            {
+                Get<TextBox>(form, "_txtAmount").Text = "x";
+                Assert.Throws<FormatException>(() => Click(form, "_startPurchase"));
+
+                Get<TextBox>(form, "_txtAmount").Text = "1000";
+                Get<RadioButton>(form, "_enableSurchargeYes").Checked = true;
+                Click(form, "_startPurchase");
+                WaitFor(() => Get<Button>(form, "_btnAnswer2").Visible);
+                Assert.Equal("SIGNATURE OK?|Yes|No", string.Join("|", Get<Label>(form, "_lblQuestion").Text,
+                    Get<Button>(form, "_btnAnswer1").Text, Get<Button>(form, "_btnAnswer2").Text));
+                Click(form, "_btnAnswer1");
+                WaitFor(() => boxes.Count == 3);
+                Assert.Contains("SURCHARGE $0.15", boxes[0]);
+                Assert.Equal("Transaction Complete : APPROVED", boxes[2]);
+                Assert.Equal("surchargeAmount : 15", Get<Label>(form, "extraDataTextBox").Text.Trim());
+                Assert.False(Get<Button>(form, "_btnAnswer1").Visible);
+
+                Get<RadioButton>(form, "_enableSurchargeNo").Checked = true;
+                Click(form, "_startPurchase");
+                WaitFor(() => Get<Button>(form, "_btnAnswer1").Visible);
+                Click(form, "_btnCancel");
+                WaitFor(() => boxes.Count == 6);
+                Assert.Equal("Transaction Complete : CANCELLED", boxes[5]);
+
+                Get<RadioButton>(form, "alipayRadioButton").Checked = true;
+                Get<TextBox>(form, "otherAltPaymentInfoTextBox").Text = "BUYER-1";
+                Click(form, "_startPurchase");
+                Assert.Equal("True check the callback results!", Get<Label>(form, "_lblMessages").Text);
+                WaitFor(() => boxes.Count == 9);
+                Click(form, "buttonC2C");
+                Assert.Equal(Get<Label>(form, "_lblMessages").Text, Clipboard.GetText());
+                Click(form, "_btnRefund");
+                WaitFor(() => boxes.Count == 12);
+
+                // Refunds take the amount alone.
+                Get<RadioButton>(form, "eftposRadioButton").Checked = true;
+                Click(form, "_btnRefund");
+                WaitFor(() => boxes.Count == 15);
+                Assert.Equal("Transaction Complete : APPROVED", boxes[14]);
+            });
+
+            var sent = StandIn.ReceivedBy("transaction");
+            Assert.Equal("{\"enableSurcharge\":true,\"requestCardToken\":false}", (string)sent[0]["form"]["additionalData"]);
+            Assert.Equal("{\"enableSurcharge\":false,\"requestCardToken\":false}", (string)sent[1]["form"]["additionalData"]);
+            Assert.Equal("1000|1000", sent[2]["form"]["amount"] + "|" + StandIn.ReceivedBy("altpayment")[1]["json"]["amountInCents"]);
+            Assert.Equal("BUYER-1", (string)StandIn.ReceivedBy("altpayment")[0]["json"]["buyerRequestCode"]);
+            Assert.Equal("REFUND", (string)sent[2]["form"]["transactionType"]);
+            Assert.Null(sent[2]["form"]["cashout"]);
+        }
+
+        [Fact]
+        public void TheHealthpointFormClaimsAndCancelsByTheRefTagTheClaimFilledIn()
+        {
+            WithForm(() => new HealthpointSimulator(), (form, boxes) =>
+            {
+                Get<TextBox>(form, "_txtAmount").Text = "2500";
+                Click(form, "_btnAddItem");
+                Assert.Equal("2|12508", Get<TextBox>(form, "_txtItemCount").Text + "|" + Get<TextBox>(form, "_txtTotalAmount").Text);
+
+                Click(form, "_btnProcessClaim");
+                var response = Get<TextBox>(form, "_txtResponse").Text;
+                Assert.Contains("Final Status: COMPLETE", response);
+                Assert.Contains("HealthpointGapAmount: 5004", response);
+                Assert.Contains("    BENEFIT $75.04", response);
+                var refTag = Get<TextBox>(form, "_txtRefTag").Text;
+                Assert.StartsWith("HP", refTag);
+
+                Get<CheckBox>(form, "_chkCancel").Checked = true;
+                Assert.StartsWith("transactionType=HEALTHPOINT_CANCEL&", Get<TextBox>(form, "_txtUri").Text);
+                Assert.Contains("&refTag=" + refTag + "&", Get<TextBox>(form, "_txtUri").Text);
+                Get<TextBox>(form, "_txtMid").Text = "M100";
+                Get<TextBox>(form, "_txtTid").Text = "T2";
+                Click(form, "_btnRebateEstimate");
+                Assert.Contains("HealthpointVoidResponseCode: 00", Get<TextBox>(form, "_txtResponse").Text);
+                Click(form, "_btnProcessClaim");
+                Assert.EndsWith("Error Message: The transaction was not processed (404).\r\nStatus Code: 404\r\n" +
+                                "--------------------------------------------\r\n", Get<TextBox>(form, "_txtResponse").Text);
+                WaitFor(() => boxes.Count == 3);
+                Assert.Equal(new[] { "COMPLETE", "COMPLETE", "The transaction was not processed (404)." }, boxes);
+
+                Click(form, "_btnClearResponsesTab");
+                Click(form, "_btnClear");
+                Assert.Equal("", Get<TextBox>(form, "_txtResponse").Text);
+                Assert.Equal("0|0", Get<TextBox>(form, "_txtItemCount").Text + "|" + Get<TextBox>(form, "_txtTotalAmount").Text);
+                Assert.Equal("<?xml version='1.0' encoding='utf-8'?>\r\n<healthpoint-claim-items>\r\n</healthpoint-claim-items>",
+                    Get<TextBox>(form, "_txtPayload").Text);
+            });
+
+            var sent = StandIn.ReceivedBy("transaction");
+            Assert.Equal("/terminals/M100/T2/transactions", (string)sent[1]["path"]);
+            Assert.Equal("HEALTHPOINT_CANCEL", (string)sent[2]["form"]["transactionType"]);
+        }
+
+        [Fact]
+        public void TheEasyclaimFormSendsEachClaimTypeAndShowsTheStatusCodeAlsoOnError()
+        {
+            WithForm(() => new MedicareEasyclaimSimulator(), (form, boxes) =>
+            {
+                Get<RadioButton>(form, "_radRightsAssignedFalse").Checked = true;
+                Click(form, "_btnProcessClaim");
+                Get<RadioButton>(form, "_radPartPaid").Checked = true;
+                Assert.False(Get<GroupBox>(form, "_grbRightsAssigned").Visible);
+                Assert.Contains("accountPaidInd=\"N\"", Get<TextBox>(form, "_txtPayload").Text);
+                Get<TextBox>(form, "_textBoxMid").Text = "M100";
+                Click(form, "_btnProcessClaim");
+                Get<RadioButton>(form, "_radFullyPaid").Checked = true;
+                Assert.Contains("accountPaidInd=\"Y\"", Get<TextBox>(form, "_txtPayload").Text);
+                Get<TextBox>(form, "_txtPayload").Text = "<claim />";
+                Click(form, "_btnProcessClaim");
+                WaitFor(() => boxes.Count == 6);
+                Assert.Equal(new[]
+                {
+                    "COMPLETE", "Status code: 9105", "COMPLETE", "Status code: 0000",
+                    "The transaction was not processed (400).", "Status code: 9202"
+                }, boxes);
+            });
+
+            var sent = StandIn.ReceivedBy("transaction");
+            Assert.Equal("EASYCLAIM_BULK_BILL False", sent[0]["form"]["transactionType"] + " " + sent[0]["form"]["rightsAssigned"]);
+            Assert.Equal("/terminals/M100/T1/transactions", (string)sent[1]["path"]);
+            Assert.Equal("EASYCLAIM_FULLY_PAID", (string)sent[2]["form"]["transactionType"]);
+        }
+    }
+}
