@@ -38,8 +38,8 @@ public class MivolinTerminalRMSClear : MivolinTerminalRMSClear._MivolinTerminalR
 		RegistryEditor = new RegistryEditor();
 		RegistryHelper = new RegistryHelper();
 		ContainerBuilder builder = new ContainerBuilder();
-		IoCVB.Initialise(builder.Build());
-		Logger = IoCVB.Resolve<ILog>();
+		IoC.Initialise(builder.Build());
+		Logger = IoC.Resolve<ILog>();
 	}
 
 	/// <summary>

@@ -44,10 +44,10 @@ public class MivolinTerminalRMSInterface : MivolinTerminalRMSInterface._MivolinT
 	{
 		Logger = new NullLogger();
 		ContainerBuilder containerBuilder = new ContainerBuilder();
-		IoCVB.Initialise(containerBuilder.Build());
-		Logger = IoCVB.Resolve<ILog>();
-		RegistryHelper = IoCVB.Resolve<IRegistryHelper>();
-		MessageBoxProivder = IoCVB.Resolve<IMessageBoxProvider>();
+		IoC.Initialise(containerBuilder.Build());
+		Logger = IoC.Resolve<ILog>();
+		RegistryHelper = IoC.Resolve<IRegistryHelper>();
+		MessageBoxProivder = IoC.Resolve<IMessageBoxProvider>();
 	}
 
 	/// <summary>
@@ -152,9 +152,9 @@ public class MivolinTerminalRMSInterface : MivolinTerminalRMSInterface._MivolinT
 		SetCashoutTurnedOn();
 		if (MultipleTenderProcessor == null)
 		{
-			MultipleTenderProcessor = IoCVB.Resolve<IMultipleTenderProcessor>();
+			MultipleTenderProcessor = IoC.Resolve<IMultipleTenderProcessor>();
 		}
-		IReceiptHandler receiptHandler = IoCVB.Resolve<IReceiptHandler>();
+		IReceiptHandler receiptHandler = IoC.Resolve<IReceiptHandler>();
 		receiptHandler.Session = RuntimeHelpers.GetObjectValue(session);
 	}
 

@@ -1,6 +1,6 @@
 // Stand-in for Windows' reg.exe, "add" only: writes through Microsoft.Win32.Registry, so the
 // value lands in the store that Mono's registry reads (MONO_REGISTRY_PATH for HKLM).
-//   reg add KEY /v NAME [/t REG_SZ|REG_DWORD] [/d DATA] [/f]
+//   reg add KEY /v NAME|/ve [/t REG_SZ|REG_DWORD] [/d DATA] [/f]
 using System;
 using Microsoft.Win32;
 
@@ -10,7 +10,7 @@ public static class Reg
     {
         if (args.Length < 2 || !args[0].Equals("add", StringComparison.OrdinalIgnoreCase))
         {
-            Console.Error.WriteLine("usage: reg add KEY /v NAME [/t TYPE] [/d DATA] [/f]");
+            Console.Error.WriteLine("usage: reg add KEY /v NAME|/ve [/t TYPE] [/d DATA] [/f]");
             return 1;
         }
 
@@ -23,6 +23,7 @@ public static class Reg
             switch (args[i].ToLowerInvariant())
             {
                 case "/v": name = args[++i]; break;
+                case "/ve": name = ""; break;
                 case "/t": type = args[++i].ToUpperInvariant(); break;
                 case "/d": data = args[++i]; break;
                 case "/f": break;
@@ -32,7 +33,7 @@ public static class Reg
 
         if (name == null)
         {
-            Console.Error.WriteLine("reg: give /v NAME");
+            Console.Error.WriteLine("reg: give /v NAME or /ve");
             return 1;
         }
 
@@ -48,6 +49,7 @@ public static class Reg
     private static string ExpandRoot(string key)
     {
         if (key.StartsWith(@"HKLM\", StringComparison.OrdinalIgnoreCase)) return @"HKEY_LOCAL_MACHINE\" + key.Substring(5);
+        if (key.StartsWith(@"HKCU\", StringComparison.OrdinalIgnoreCase)) return @"HKEY_CURRENT_USER\" + key.Substring(5);
         return key;
     }
 }
