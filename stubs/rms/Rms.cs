@@ -12,71 +12,74 @@ using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 
-public class Descriptor
+namespace RmsHost
 {
-    public string Description { get; set; }
-}
-
-public class Tender
-{
-    public Descriptor Descriptor { get; set; }
-    public string Key { get; set; }
-    public double AmountIn { get; set; }
-    public double AmountOut { get; set; }
-}
-
-public class Transaction
-{
-    public List<Tender> Tenders { get; set; } = new List<Tender>();
-    public double TotalDue => Tenders.Sum(tender => tender.AmountIn - tender.AmountOut);
-}
-
-public class Session
-{
-    public readonly SortedDictionary<int, string> Variables = new SortedDictionary<int, string>();
-
-    public Transaction Transaction { get; } = new Transaction();
-
-    [IndexerName("Variable")]
-    public string this[int index]
+    public class Descriptor
     {
-        get => Variables.TryGetValue(index, out var value) ? value : "";
-        set => Variables[index] = value;
+        public string Description { get; set; }
     }
-}
 
-public static class Rms
-{
-    [STAThread]
-    public static int Main(string[] args)
+    public class Tender
     {
-        var session = new Session();
-        foreach (var argument in args.Skip(1))
+        public Descriptor Descriptor { get; set; }
+        public string Key { get; set; }
+        public double AmountIn { get; set; }
+        public double AmountOut { get; set; }
+    }
+
+    public class Transaction
+    {
+        public List<Tender> Tenders { get; set; } = new List<Tender>();
+        public double TotalDue => Tenders.Sum(tender => tender.AmountIn - tender.AmountOut);
+    }
+
+    public class Session
+    {
+        public readonly SortedDictionary<int, string> Variables = new SortedDictionary<int, string>();
+
+        public Transaction Transaction { get; } = new Transaction();
+
+        [IndexerName("Variable")]
+        public string this[int index]
         {
-            var variable = argument.Split(new[] { '=' }, 2);
-            var tender = argument.Split(':');
-            if (variable.Length == 2)
-                session[int.Parse(variable[0])] = variable[1];
-            else
-                session.Transaction.Tenders.Add(new Tender
-                {
-                    Descriptor = new Descriptor { Description = tender[0] },
-                    Key = tender[1],
-                    AmountIn = double.Parse(tender[2], CultureInfo.InvariantCulture),
-                    AmountOut = double.Parse(tender[3], CultureInfo.InvariantCulture)
-                });
+            get => Variables.TryGetValue(index, out var value) ? value : "";
+            set => Variables[index] = value;
         }
+    }
 
-        object hookSession = session;
-        var result = args[0] == "clear"
-            ? new MivolinTerminalRMSClear().Process(ref hookSession)
-            : new MivolinTerminalRMSInterface().Process(ref hookSession);
+    public static class Rms
+    {
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            var session = new Session();
+            foreach (var argument in args.Skip(1))
+            {
+                var variable = argument.Split(new[] { '=' }, 2);
+                var tender = argument.Split(':');
+                if (variable.Length == 2)
+                    session[int.Parse(variable[0])] = variable[1];
+                else
+                    session.Transaction.Tenders.Add(new Tender
+                    {
+                        Descriptor = new Descriptor { Description = tender[0] },
+                        Key = tender[1],
+                        AmountIn = double.Parse(tender[2], CultureInfo.InvariantCulture),
+                        AmountOut = double.Parse(tender[3], CultureInfo.InvariantCulture)
+                    });
+            }
 
-        Console.WriteLine("Process returned " + result);
-        foreach (var tender in session.Transaction.Tenders)
-            Console.WriteLine("Tender {0} ({1}): AmountIn {2}, AmountOut {3}", tender.Descriptor.Description, tender.Key, tender.AmountIn, tender.AmountOut);
-        foreach (var variable in session.Variables)
-            Console.WriteLine("Variable {0}:\n{1}", variable.Key, variable.Value);
-        return result ? 0 : 1;
+            object hookSession = session;
+            var result = args[0] == "clear"
+                ? new MivolinTerminalRMSClear().Process(ref hookSession)
+                : new MivolinTerminalRMSInterface().Process(ref hookSession);
+
+            Console.WriteLine("Process returned " + result);
+            foreach (var tender in session.Transaction.Tenders)
+                Console.WriteLine("Tender {0} ({1}): AmountIn {2}, AmountOut {3}", tender.Descriptor.Description, tender.Key, tender.AmountIn, tender.AmountOut);
+            foreach (var variable in session.Variables)
+                Console.WriteLine("Variable {0}:\n{1}", variable.Key, variable.Value);
+            return result ? 0 : 1;
+        }
     }
 }

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Threading;
 using System.Windows.Forms;
 using CSharpExample;
 using Xunit;
@@ -18,59 +15,22 @@ namespace Mivolin.Tests
         public ExamplePosTests()
         {
             StandIn.Reset();
-            TerminalAdapterTests.PairThisMachine("M100", "T1", "K-alice");
+            TestEnvironment.PairThisMachine("M100", "T1", "K-alice");
         }
 
         /// <summary>
-        /// Shows the form on its own UI thread, as the program's start does, and closes each message
-        /// box it opens, keeping the box's text.
+        /// Shows the form as the program's start does, its message boxes closed and kept.
         /// </summary>
         private static void WithForm<T>(Func<T> create, Action<T, List<string>> test) where T : Form
         {
-            Exception failure = null;
-            var thread = new Thread(() =>
+            Dialogs.Run(boxes =>
             {
-                try
+                using (var form = create())
                 {
-                    SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-                    var boxes = new List<string>();
-                    using (var form = create())
-                    using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
-                    {
-                        timer.Tick += (sender, e) =>
-                        {
-                            foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
-                            {
-                                boxes.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
-                                box.Close();
-                            }
-                        };
-                        timer.Start();
-                        form.Show();
-                        test(form, boxes);
-                    }
-                }
-                catch (Exception e)
-                {
-                    failure = e;
+                    form.Show();
+                    test(form, boxes);
                 }
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (failure != null)
-                ExceptionDispatchInfo.Capture(failure).Throw();
-        }
-
-        private static void WaitFor(Func<bool> done)
-        {
-            var end = DateTime.Now.AddSeconds(20);
-            while (!done())
-            {
-                Assert.True(DateTime.Now < end, "timed out");
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
         }
 
         private static T Get<T>(Form form, string name) where T : Control
@@ -94,11 +54,11 @@ namespace Mivolin.Tests
                 Get<TextBox>(form, "_txtAmount").Text = "1000";
                 Get<RadioButton>(form, "_enableSurchargeYes").Checked = true;
                 Click(form, "_startPurchase");
-                WaitFor(() => Get<Button>(form, "_btnAnswer2").Visible);
+                Dialogs.WaitFor(() => Get<Button>(form, "_btnAnswer2").Visible);
                 Assert.Equal("SIGNATURE OK?|Yes|No", string.Join("|", Get<Label>(form, "_lblQuestion").Text,
                     Get<Button>(form, "_btnAnswer1").Text, Get<Button>(form, "_btnAnswer2").Text));
                 Click(form, "_btnAnswer1");
-                WaitFor(() => boxes.Count == 3);
+                Dialogs.WaitFor(() => boxes.Count == 3);
                 Assert.Contains("SURCHARGE $0.15", boxes[0]);
                 Assert.Equal("Transaction Complete : APPROVED", boxes[2]);
                 Assert.Equal("surchargeAmount : 15", Get<Label>(form, "extraDataTextBox").Text.Trim());
@@ -106,25 +66,25 @@ namespace Mivolin.Tests
 
                 Get<RadioButton>(form, "_enableSurchargeNo").Checked = true;
                 Click(form, "_startPurchase");
-                WaitFor(() => Get<Button>(form, "_btnAnswer1").Visible);
+                Dialogs.WaitFor(() => Get<Button>(form, "_btnAnswer1").Visible);
                 Click(form, "_btnCancel");
-                WaitFor(() => boxes.Count == 6);
+                Dialogs.WaitFor(() => boxes.Count == 6);
                 Assert.Equal("Transaction Complete : CANCELLED", boxes[5]);
 
                 Get<RadioButton>(form, "alipayRadioButton").Checked = true;
                 Get<TextBox>(form, "otherAltPaymentInfoTextBox").Text = "BUYER-1";
                 Click(form, "_startPurchase");
                 Assert.Equal("True check the callback results!", Get<Label>(form, "_lblMessages").Text);
-                WaitFor(() => boxes.Count == 9);
+                Dialogs.WaitFor(() => boxes.Count == 9);
                 Click(form, "buttonC2C");
                 Assert.Equal(Get<Label>(form, "_lblMessages").Text, Clipboard.GetText());
                 Click(form, "_btnRefund");
-                WaitFor(() => boxes.Count == 12);
+                Dialogs.WaitFor(() => boxes.Count == 12);
 
                 // Refunds take the amount alone.
                 Get<RadioButton>(form, "eftposRadioButton").Checked = true;
                 Click(form, "_btnRefund");
-                WaitFor(() => boxes.Count == 15);
+                Dialogs.WaitFor(() => boxes.Count == 15);
                 Assert.Equal("Transaction Complete : APPROVED", boxes[14]);
             });
 
@@ -164,7 +124,7 @@ namespace Mivolin.Tests
                 Click(form, "_btnProcessClaim");
                 Assert.EndsWith("Error Message: The transaction was not processed (404).\r\nStatus Code: 404\r\n" +
                                 "--------------------------------------------\r\n", Get<TextBox>(form, "_txtResponse").Text);
-                WaitFor(() => boxes.Count == 3);
+                Dialogs.WaitFor(() => boxes.Count == 3);
                 Assert.Equal(new[] { "COMPLETE", "COMPLETE", "The transaction was not processed (404)." }, boxes);
 
                 Click(form, "_btnClearResponsesTab");
@@ -196,7 +156,7 @@ namespace Mivolin.Tests
                 Assert.Contains("accountPaidInd=\"Y\"", Get<TextBox>(form, "_txtPayload").Text);
                 Get<TextBox>(form, "_txtPayload").Text = "<claim />";
                 Click(form, "_btnProcessClaim");
-                WaitFor(() => boxes.Count == 6);
+                Dialogs.WaitFor(() => boxes.Count == 6);
                 Assert.Equal(new[]
                 {
                     "COMPLETE", "Status code: 9105", "COMPLETE", "Status code: 0000",

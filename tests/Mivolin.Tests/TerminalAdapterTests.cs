@@ -21,12 +21,7 @@ namespace Mivolin.Tests
         public TerminalAdapterTests()
         {
             StandIn.Reset();
-            PairThisMachine("M100", "T1", "K-alice");
-        }
-
-        public static void PairThisMachine(string mid, string tid, string key)
-        {
-            TestEnvironment.WriteConfig("MachineBased", mid, tid, key, new[] { new[] { "alice", "M100,T1", "K-alice" } });
+            TestEnvironment.PairThisMachine("M100", "T1", "K-alice");
         }
 
         /// <summary>
@@ -194,7 +189,7 @@ namespace Mivolin.Tests
         public void WithoutAPairingOrValidPosInformationNothingIsSent()
         {
             var invalid = new TerminalAdapterEasyclaim(new POSInformation("ACME", "", "1.0")).FullyPaidClaim("<x />");
-            PairThisMachine("", "", "");
+            TestEnvironment.PairThisMachine("", "", "");
             var unpaired = new TerminalAdapterSync().Purchase(100, 0);
 
             Assert.StartsWith("The POS information is not valid", invalid.GetError().ErrorMessage);

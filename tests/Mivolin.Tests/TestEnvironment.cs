@@ -41,6 +41,11 @@ namespace Mivolin.Tests
             File.SetLastWriteTime(Path.Combine(ConfigFolder, "telemetry.xml"), DateTime.Now.AddSeconds(1));
         }
 
+        public static void PairThisMachine(string mid, string tid, string key)
+        {
+            WriteConfig("MachineBased", mid, tid, key, new[] { new[] { "alice", "M100,T1", "K-alice" } });
+        }
+
         public static void WriteMigrationPendingConfig()
         {
             var xml = "<config><sharedmidtids migrated=\"False\" /><pairing><mode>MachineBased</mode></pairing><posassemblies /></config>";
