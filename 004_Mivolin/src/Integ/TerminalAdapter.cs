@@ -27,7 +27,7 @@ namespace Mivolin.Integ
 
         private readonly POSInformation _posInformation;
         private readonly IRequestFactory _requestFactory = new RequestFactory();
-        protected readonly ILog Logger;
+        private readonly ILog Logger;
 
         /// <summary>
         /// The POS information is written to the adapter's log, where telemetry reads it back.
