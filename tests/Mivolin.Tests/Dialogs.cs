@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -9,36 +10,57 @@ using System.Windows.Forms;
 namespace Mivolin.Tests
 {
     /// <summary>
-    /// Runs a test on its own UI thread, as a Windows program or host would run the code, and
-    /// plays the person at the screen: each message box is closed and each input box answered with
-    /// the given reply. What they showed is kept, in order.
+    /// Runs a test on the UI thread, as a Windows program or host would run the code, and plays the
+    /// person at the screen: each message box is closed and each input box answered with the given
+    /// reply. What they showed is kept, in order. All tests share one UI thread, as a program has:
+    /// Mono's WindowsFormsSynchronizationContext posts to the thread that first made one.
     /// </summary>
     public static class Dialogs
     {
+        private static readonly BlockingCollection<Action> UiThreadWork = StartUiThread();
+
+        private static BlockingCollection<Action> StartUiThread()
+        {
+            var work = new BlockingCollection<Action>();
+            var thread = new Thread(() =>
+            {
+                foreach (var action in work.GetConsumingEnumerable())
+                    action();
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            return work;
+        }
+
         public static void Run(Action<List<string>> test, string inputReply = "")
         {
             Exception failure = null;
-            var thread = new Thread(() =>
+            using (var done = new ManualResetEventSlim())
             {
-                try
+                UiThreadWork.Add(() =>
                 {
-                    SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-                    var shown = new List<string>();
-                    using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
+                    try
                     {
-                        timer.Tick += (sender, e) => Answer(shown, inputReply);
-                        timer.Start();
-                        test(shown);
+                        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                        var shown = new List<string>();
+                        using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
+                        {
+                            timer.Tick += (sender, e) => Answer(shown, inputReply);
+                            timer.Start();
+                            test(shown);
+                        }
                     }
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
+                    catch (Exception e)
+                    {
+                        failure = e;
+                    }
+                    finally
+                    {
+                        done.Set();
+                    }
+                });
+                done.Wait();
+            }
             if (failure != null)
                 ExceptionDispatchInfo.Capture(failure).Throw();
         }
