@@ -100,8 +100,8 @@ namespace Mivolin.Common.Utility
 
         /// <summary>
         /// Loads a file into a target hive
-        /// Use this to load a users hive into the HKEY_LOCAL_MACHINE hive. 
-        /// By doing this we can modify a users registry via the LOCAL_MACHINE hive. 
+        /// Use this to load a users hive into the HKEY_USERS hive. 
+        /// By doing this we can modify a users registry via the USERS hive. 
         /// This can only be done by an administrator
         /// </summary>
         /// <param name="file">File containing the hive to load. For example: C:\Users\foo\ntuser.dat</param>
@@ -109,7 +109,7 @@ namespace Mivolin.Common.Utility
         bool LoadUserHiveFromFile(string file, string userSubHive);
 
         /// <summary>
-        /// Unload a previously loaded hive into the HKEY_LOCAL_MACHINE hive
+        /// Unload a previously loaded hive into the HKEY_USERS hive
         /// </summary>
         /// <param name="userSubHive">The target hive originally loaded</param>
         /// <returns>True on sucess</returns>

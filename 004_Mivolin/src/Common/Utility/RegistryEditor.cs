@@ -13,7 +13,7 @@ namespace Mivolin.Common.Utility
     /// </summary>
     public class RegistryEditor : IRegistryEditor
     {
-        private const uint HKEY_LOCAL_MACHINE = 0x80000002;
+        private static readonly IntPtr HKEY_USERS = new IntPtr(unchecked((int)0x80000003));
 
         public string GetRegistryValue(string key)
         {
@@ -104,7 +104,7 @@ namespace Mivolin.Common.Utility
         {
             try
             {
-                return RegLoadKey(HKEY_LOCAL_MACHINE, userSubHive, file) == 0;
+                return RegLoadKey(HKEY_USERS, userSubHive, file) == 0;
             }
             catch (Exception)
             {
@@ -117,7 +117,7 @@ namespace Mivolin.Common.Utility
         {
             try
             {
-                return RegUnLoadKey(HKEY_LOCAL_MACHINE, userSubHive) == 0;
+                return RegUnLoadKey(HKEY_USERS, userSubHive) == 0;
             }
             catch (Exception)
             {
@@ -126,10 +126,10 @@ namespace Mivolin.Common.Utility
         }
 
         [DllImport("advapi32.dll", CharSet = CharSet.Unicode)]
-        private static extern int RegLoadKey(uint hKey, string lpSubKey, string lpFile);
+        private static extern int RegLoadKey(IntPtr hKey, string lpSubKey, string lpFile);
 
         [DllImport("advapi32.dll", CharSet = CharSet.Unicode)]
-        private static extern int RegUnLoadKey(uint hKey, string lpSubKey);
+        private static extern int RegUnLoadKey(IntPtr hKey, string lpSubKey);
 
         private static RegistryKey OpenKey(string key)
         {
