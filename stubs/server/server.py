@@ -20,8 +20,8 @@ The release: DATA/release holds the latest version (for example 1.0.1); an empty
 means nothing is released. The update management server withholds it from each ttaId listed in
 DATA/withheld, one a line. While DATA/broken exists, every installer served is empty.
   version: GET /MivolinTerminalAdapter/version.txt    the latest version as text; 404 when none
-  updatepage: GET /update_success*.html               the updater's connectivity check page
-  failurepage: GET /update_failure*.html              where a failed connectivity check is told
+  updatepage: GET /update_success2020.html            the updater's connectivity check page
+  failurepage: GET /update_failure2020.html           where a failed connectivity check is told
   installer: GET integrationdownloads.example/MivolinTerminalAdapter/<version>/<msi>
                                    the latest version's Installer(MivolinTerminalAdapter).msi or
                                    Installer(MivolinUpdateManagement).msi; 404 otherwise
@@ -449,8 +449,8 @@ ROUTES = [
     ('telemetry', 'PUT', PRODUCT_HOST, r'/telemetry', telemetry),
     ('logupload', 'POST', PRODUCT_HOST, r'/logupload', logupload),
     ('version', 'GET', PRODUCT_HOST, r'/MivolinTerminalAdapter/version\.txt', version),
-    ('updatepage', 'GET', PRODUCT_HOST, r'/update_success(2020)?\.html', page),
-    ('failurepage', 'GET', PRODUCT_HOST, r'/update_failure(2020)?\.html', page),
+    ('updatepage', 'GET', PRODUCT_HOST, r'/update_success2020\.html', page),
+    ('failurepage', 'GET', PRODUCT_HOST, r'/update_failure2020\.html', page),
     ('installer', 'GET', r'integrationdownloads\.example', r'/MivolinTerminalAdapter/.+', installer),
     ('release', 'GET', PRODUCT_HOST, r'/release', release),
     ('releasemsi', 'GET', PRODUCT_HOST, r'/releases/.+', release_msi),
@@ -527,7 +527,7 @@ class Handler(BaseHTTPRequestHandler):
         self.end_headers()
         self.wfile.write(body)
 
-    do_GET = do_POST = do_PUT = do_HEAD = do_DELETE = serve
+    do_GET = do_POST = do_PUT = serve
 
 
 def main():

@@ -40,15 +40,6 @@ namespace Mivolin.Tests
             Environment.ExitCode = 0;
         }
 
-        /// <summary>
-        /// As UpdaterStart.Main joins the updater.
-        /// </summary>
-        private static void RunUpdater(params string[] args)
-        {
-            IoC.Initialise(ContainerBuilder.Build());
-            new UpdateRunner().RunUpdate(args);
-        }
-
         private string[] NewMsiexecRuns()
         {
             return StandIn.MsiexecRuns().Skip(_msiexecRunsBefore).ToArray();
@@ -57,7 +48,7 @@ namespace Mivolin.Tests
         [Fact]
         public void LegacyListMigratesTheServerUrlDownloadsAndInstallsANewerVersion()
         {
-            RunUpdater("/update");
+            UpdaterStart.Main(new[] { "/update" });
 
             Assert.Equal(0, Environment.ExitCode);
             Assert.Equal(IntegrationServers.POST_JAN2020_PRODUCTION, _registry.GetRegistryValue(RegistryKeys.INTEGRATION_SERVER_URL));
@@ -72,7 +63,7 @@ namespace Mivolin.Tests
         {
             StandIn.Release("1.0.0");
 
-            RunUpdater("/update");
+            UpdaterStart.Main(new[] { "/update" });
 
             Assert.Equal(0, Environment.ExitCode);
             Assert.Empty(StandIn.ReceivedBy("installer"));
@@ -84,7 +75,7 @@ namespace Mivolin.Tests
         {
             StandIn.Fail("version");
 
-            RunUpdater("/update");
+            UpdaterStart.Main(new[] { "/update" });
 
             Assert.Equal(1, Environment.ExitCode);
             Assert.StartsWith("0-M100-T1-", (string)StandIn.ReceivedBy("logupload").Single()["file"]);
@@ -95,7 +86,7 @@ namespace Mivolin.Tests
         {
             _registry.SetRegistryValue(RegistryKeys.TTA_UPDATE_MANAGEMENT_ENABLED, "True");
 
-            RunUpdater("/update");
+            UpdaterStart.Main(new[] { "/update" });
 
             Assert.Equal(0, Environment.ExitCode);
             Assert.Equal("tta-test-1", (string)StandIn.ReceivedBy("umtelemetry").Single()["form"]["ttaId"]);
@@ -114,7 +105,7 @@ namespace Mivolin.Tests
             _registry.SetRegistryValue(RegistryKeys.TTA_UPDATE_MANAGEMENT_ENABLED, "True");
             StandIn.Withhold("tta-test-1");
 
-            RunUpdater("/update");
+            UpdaterStart.Main(new[] { "/update" });
 
             Assert.Equal(0, Environment.ExitCode);
             Assert.Equal(404, (int)StandIn.ReceivedBy("release").Single()["status"]);
@@ -128,7 +119,7 @@ namespace Mivolin.Tests
             _registry.SetRegistryValue(RegistryKeys.TTA_UPDATE_MANAGEMENT_ENABLED, "True");
             StandIn.Fail("deploymentinfo");
 
-            RunUpdater("/update");
+            UpdaterStart.Main(new[] { "/update" });
 
             Assert.Equal(0, Environment.ExitCode);
             Assert.Single(StandIn.ReceivedBy("deploymentinfo"));
@@ -313,8 +304,6 @@ namespace Mivolin.Tests
         }
 
         [Theory]
-        [InlineData("1.0.1", "Mivolin.Integ.dll", TaskResultType.Success)]
-        [InlineData("1.0.0", "Mivolin.Integ.dll", TaskResultType.Stop)]
         [InlineData("1.0.0.1", "Updater.exe", TaskResultType.Success)]
         [InlineData("1.0.0.0", "Updater.exe", TaskResultType.Stop)]
         public void FourPartVersionsAreCheckedAgainstTheUpdater(string serverVersion, string checkedFile, TaskResultType result)

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using log4net;
 
 namespace Mivolin.Terminal.Adapter.Install.Framework
 {
@@ -9,8 +8,6 @@ namespace Mivolin.Terminal.Adapter.Install.Framework
     public interface ITask
     {
         IDictionary<string, string> Values { get; set; }
-
-        ILog Logger { get; set; }
 
         TaskResult Execute();
 

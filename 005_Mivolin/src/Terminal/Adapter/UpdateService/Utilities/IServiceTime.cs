@@ -1,9 +1,7 @@
-using System;
-
 namespace Mivolin.Terminal.Adapter.UpdateService.Utilities
 {
     /// <summary>
-    /// When the daily update runs, from the registry, and whether runs are overdue.
+    /// When the daily update runs, from the registry, and whether the update is overdue.
     /// </summary>
     public interface IServiceTime
     {
@@ -11,7 +9,6 @@ namespace Mivolin.Terminal.Adapter.UpdateService.Utilities
         int Minute();
         string HourString();
         string MinuteString();
-        bool IsMoreThanDurationSinceLastRun(TimeSpan duration);
         bool IsMoreThan24HoursSinceLastRun { get; }
     }
 }
