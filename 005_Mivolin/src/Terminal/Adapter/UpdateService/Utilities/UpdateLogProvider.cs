@@ -1,7 +1,4 @@
 using System;
-using System.IO;
-using System.Security.AccessControl;
-using System.Security.Principal;
 using log4net;
 using Mivolin.Common.Utility;
 using Mivolin.Common.Settings;
@@ -13,13 +10,13 @@ namespace Mivolin.Terminal.Adapter.UpdateService.Utilities
     {
         private readonly ILog _logger;
         private readonly string _logFileLocation;
-        private static readonly string EVERYONE_GROUP_SID = "S-1-1-0";
+        private readonly LogProvider _logProvider;
 
         public UpdateLogProvider()
         {
             _logFileLocation = GetLogFileLocationFromRegistry();
-            var logProvider = new LogProvider(_logFileLocation);
-            _logger = logProvider.Logger;
+            _logProvider = new LogProvider(_logFileLocation);
+            _logger = _logProvider.Logger;
         }
 
         public ILog Logger
@@ -34,16 +31,7 @@ namespace Mivolin.Terminal.Adapter.UpdateService.Utilities
 
         public void MakeLogFileReadableToAll()
         {
-            try
-            {
-                var fileSecurity = File.GetAccessControl(_logFileLocation);
-                fileSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(EVERYONE_GROUP_SID), FileSystemRights.FullControl, AccessControlType.Allow));
-                File.SetAccessControl(_logFileLocation, fileSecurity);
-            }
-            catch (Exception e)
-            {
-                _logger.Info("WARNING: Unable to set permissions on " + _logFileLocation + ". Error class was: " + e.GetType().Name + " and message was: " + e.Message);
-            }
+            _logProvider.MakeLogFileReadableToAll();
         }
 
         private string GetLogFileLocationFromRegistry()
