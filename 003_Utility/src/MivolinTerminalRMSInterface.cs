@@ -101,8 +101,8 @@ public class MivolinTerminalRMSInterface : MivolinTerminalRMSInterface._MivolinT
 	private void PutCashoutInTenders(ref object tenders)
 	{
 		int totalCashoutAmount = 0;
-		// Found before the loop; if no tender is described "cash", cashTender stays null and the
-		// AmountOut update fails.
+		// Found before the loop; if no tender is described "cash", cashTender stays null and no
+		// AmountOut is updated.
 		object cashTender = RuntimeHelpers.GetObjectValue(GetTenderByDescription("CASH", ref tenders));
 		foreach (object tender in (IEnumerable)tenders)
 		{
@@ -119,6 +119,10 @@ public class MivolinTerminalRMSInterface : MivolinTerminalRMSInterface._MivolinT
 					RuntimeHelpers.GetObjectValue(Operators.AddObject(NewLateBinding.LateGet(tender, null, "AmountIn", new object[0], null, null, null), cashoutAmount))
 				}, null, null);
 			totalCashoutAmount = checked(totalCashoutAmount + cashoutAmount);
+		}
+		if (cashTender == null)
+		{
+			return;
 		}
 		Logger.InfoFormat("RMS: Putting Cashout amount of ${0} in Cash Tender to go back to RMS", totalCashoutAmount);
 		NewLateBinding.LateSet(cashTender, null, "AmountOut", new object[1]

@@ -81,6 +81,15 @@ namespace Mivolin.Tests
         }
 
         [Fact]
+        public void ASaleWithNoCashTenderIsChargedToo()
+        {
+            object hookSession = Sale(Tender("Mivolin", "7", 12.34, 0));
+
+            Assert.True(new MivolinTerminalRMSInterface().Process(ref hookSession));
+            Assert.Equal("1234", (string)StandIn.ReceivedBy("transaction").Single()["form"]["amount"]);
+        }
+
+        [Fact]
         public void TheClearHookForgetsTheCashoutAndEmptiesTheReceiptVariable()
         {
             Registry.SetValue(CashoutTotals, "7", "20");
