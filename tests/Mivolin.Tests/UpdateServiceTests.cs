@@ -148,6 +148,10 @@ namespace Mivolin.Tests
             Assert.False(time.IsMoreThan24HoursSinceLastRun);
             _registry.SetRegistryValue(RegistryKeys.UPDATE_LAST_RUN_TIME, "never");
             Assert.False(time.IsMoreThan24HoursSinceLastRun);
+
+            _registry.SetRegistryValue(RegistryKeys.FOSSICKER_LAST_RUN_TIME, DateTime.Now.AddHours(-3).ToString());
+            Assert.True(time.IsMoreThanDurationSinceLastRun(TimeSpan.FromHours(2)));
+            Assert.False(time.IsMoreThanDurationSinceLastRun(TimeSpan.FromHours(4)));
         }
 
         private class RecordingStarter : IProcessStarter

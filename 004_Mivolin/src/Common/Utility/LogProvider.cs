@@ -75,14 +75,14 @@ namespace Mivolin.Common.Utility
         }
 
         /// <summary>
-        /// Lets every user write the log; a failure is logged as a warning and not thrown.
+        /// Lets every user read the log; a failure is logged as a warning and not thrown.
         /// </summary>
         public void MakeLogFileReadableToAll()
         {
             try
             {
                 var fileSecurity = File.GetAccessControl(_logFileLocation);
-                fileSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(EVERYONE_GROUP_SID), FileSystemRights.FullControl, AccessControlType.Allow));
+                fileSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(EVERYONE_GROUP_SID), FileSystemRights.Read, AccessControlType.Allow));
                 File.SetAccessControl(_logFileLocation, fileSecurity);
             }
             catch (Exception e)

@@ -71,7 +71,7 @@ namespace Mivolin.Terminal.Adapter.UpdateService.Utilities
             try
             {
                 string lastRun = _registryEditor.GetRegistryValue(RegistryKeys.FOSSICKER_LAST_RUN_TIME);
-                if (DateTime.Now.Subtract(duration) < DateTime.Parse(lastRun))
+                if (DateTime.Parse(lastRun) < DateTime.Now.Subtract(duration))
                 {
                     isMoreThanDuration = true;
                 }
