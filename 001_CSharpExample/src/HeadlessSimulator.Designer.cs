@@ -38,6 +38,7 @@ namespace CSharpExample
             this.surchargeLabel = new System.Windows.Forms.Label();
             this._enableSurchargeNo = new System.Windows.Forms.RadioButton();
             this._enableSurchargeYes = new System.Windows.Forms.RadioButton();
+            this.surchargePanel = new System.Windows.Forms.Panel();
             this._btnRefund = new System.Windows.Forms.Button();
             this._lblCashout = new System.Windows.Forms.Label();
             this._txtCashout = new System.Windows.Forms.TextBox();
@@ -82,8 +83,7 @@ namespace CSharpExample
             this.groupBox1.Controls.Add(this.alipayRadioButton);
             this.groupBox1.Controls.Add(this.eftposRadioButton);
             this.groupBox1.Controls.Add(this.surchargeLabel);
-            this.groupBox1.Controls.Add(this._enableSurchargeNo);
-            this.groupBox1.Controls.Add(this._enableSurchargeYes);
+            this.groupBox1.Controls.Add(this.surchargePanel);
             this.groupBox1.Controls.Add(this._btnRefund);
             this.groupBox1.Controls.Add(this._lblCashout);
             this.groupBox1.Controls.Add(this._txtCashout);
@@ -147,7 +147,7 @@ namespace CSharpExample
             // _enableSurchargeNo
             // 
             this._enableSurchargeNo.AutoSize = true;
-            this._enableSurchargeNo.Location = new System.Drawing.Point(412, 72);
+            this._enableSurchargeNo.Location = new System.Drawing.Point(0, 22);
             this._enableSurchargeNo.Name = "_enableSurchargeNo";
             this._enableSurchargeNo.Size = new System.Drawing.Size(39, 17);
             this._enableSurchargeNo.TabIndex = 8;
@@ -157,12 +157,21 @@ namespace CSharpExample
             // _enableSurchargeYes
             // 
             this._enableSurchargeYes.AutoSize = true;
-            this._enableSurchargeYes.Location = new System.Drawing.Point(412, 50);
+            this._enableSurchargeYes.Location = new System.Drawing.Point(0, 0);
             this._enableSurchargeYes.Name = "_enableSurchargeYes";
             this._enableSurchargeYes.Size = new System.Drawing.Size(43, 17);
             this._enableSurchargeYes.TabIndex = 7;
             this._enableSurchargeYes.Text = "Yes";
             this._enableSurchargeYes.UseVisualStyleBackColor = true;
+            // 
+            // surchargePanel
+            // 
+            this.surchargePanel.Controls.Add(this._enableSurchargeNo);
+            this.surchargePanel.Controls.Add(this._enableSurchargeYes);
+            this.surchargePanel.Location = new System.Drawing.Point(412, 50);
+            this.surchargePanel.Name = "surchargePanel";
+            this.surchargePanel.Size = new System.Drawing.Size(60, 40);
+            this.surchargePanel.TabIndex = 14;
             // 
             // _btnRefund
             // 

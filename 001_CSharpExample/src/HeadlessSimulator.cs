@@ -31,6 +31,7 @@ namespace CSharpExample
         private GroupBox groupBox3;
         private RadioButton _enableSurchargeNo;
         private RadioButton _enableSurchargeYes;
+        private Panel surchargePanel;
         private Label surchargeLabel;
         private Label extraDataTextBox;
         private Label paymentTypeLabel;
@@ -85,14 +86,13 @@ namespace CSharpExample
         {
             // Hides the buttons before answering so a second click cannot send a duplicate answer.
             RemoveQuestion();
+            NewMessage("Sending Answer");
 
             _terminalAdapterHeadless.AnswerQuestion(((Button)sender).Text);
         }
         
         private void RemoveQuestion()
         {
-            NewMessage("Sending Answer");
-
             _lblQuestion.Text = string.Empty;
 
             for (int y = 0; y < answerButtons.Count; y++)
@@ -125,10 +125,9 @@ namespace CSharpExample
 
         private void startPurchase_Click(object sender, EventArgs e)
         {
-            // Amount and cashout are parsed with the current culture and rounded to whole units;
-            // empty or non-numeric text throws before anything is sent.
+            // Amount and, except for Alipay, cashout are parsed with the current culture and rounded
+            // to whole units; empty or non-numeric text throws before anything is sent.
             var amount = Convert.ToInt32(double.Parse(_txtAmount.Text));
-            var cashout = Convert.ToInt32(double.Parse(_txtCashout.Text));
 
             // Alipay sends the raw amount text, not the parsed number, and ignores cashout and
             // surcharge.
@@ -139,6 +138,8 @@ namespace CSharpExample
                 _lblMessages.Text = result  + " check the callback results!";
                 return;
             }
+
+            var cashout = Convert.ToInt32(double.Parse(_txtCashout.Text));
 
             // Neither surcharge radio is checked by default, so the plain Purchase call is used
             // until the user picks Yes or No.
@@ -191,8 +192,10 @@ namespace CSharpExample
 
         private void buttonC2C_Click(object sender, EventArgs e)
         {
-            // Clipboard.SetText throws on an empty string, so this fails when no message is shown.
-            Clipboard.SetText(_lblMessages.Text);
+            // Clipboard.SetText throws on an empty string, so nothing is copied when no message is
+            // shown.
+            if (_lblMessages.Text != string.Empty)
+                Clipboard.SetText(_lblMessages.Text);
         }
     }
 }

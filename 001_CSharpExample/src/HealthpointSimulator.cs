@@ -119,18 +119,24 @@ namespace CSharpExample
         }
 
         /// <summary>
-        /// Runs on every TextChanged of the claim fields and the payload. An empty or non-numeric
-        /// count or total makes Parse throw while the user is still typing.
+        /// Runs on every TextChanged of the claim fields and the payload. While the count or total
+        /// is empty or not a number, as while the user is still typing, the preview is left as it is.
         /// </summary>
         private void RefreshUriBox(object sender, EventArgs e)
         {
             TransactionRequest request;
+            int itemCount;
+            long totalAmount;
+            if (!Int32.TryParse(_txtItemCount.Text, out itemCount) || !Int64.TryParse(_txtTotalAmount.Text, out totalAmount))
+            {
+                return;
+            }
 
             if (_chkCancel.Checked)
             {
                 request = new HealthpointTransactionRequest.CancelBuilder()
                     .SetServiceProviderInformation(new ServiceProviderInformation(_txtServiceType.Text, _txtProviderID.Text))
-                    .SetClaimDetails(new ClaimDetails(Int32.Parse(_txtItemCount.Text), Int64.Parse(_txtTotalAmount.Text)))
+                    .SetClaimDetails(new ClaimDetails(itemCount, totalAmount))
                     .SetRefTag(_txtRefTag.Text)
                     .SetPayload(_txtPayload.Text)
                     .Build();
@@ -139,7 +145,7 @@ namespace CSharpExample
             {
                 request = new HealthpointTransactionRequest.ClaimBuilder()
                     .SetServiceProviderInformation(new ServiceProviderInformation(_txtServiceType.Text, _txtProviderID.Text))
-                    .SetClaimDetails(new ClaimDetails(Int32.Parse(_txtItemCount.Text), Int64.Parse(_txtTotalAmount.Text)))
+                    .SetClaimDetails(new ClaimDetails(itemCount, totalAmount))
                     .SetPayload(_txtPayload.Text)
                     .Build();
             }

@@ -53,8 +53,11 @@ namespace Mivolin.Tests
 
                 Get<TextBox>(form, "_txtAmount").Text = "1000";
                 Get<RadioButton>(form, "_enableSurchargeYes").Checked = true;
+                Assert.True(Get<RadioButton>(form, "eftposRadioButton").Checked);
                 Click(form, "_startPurchase");
                 Dialogs.WaitFor(() => Get<Button>(form, "_btnAnswer2").Visible);
+                // The message is empty while a question is shown; copying it copies nothing.
+                Click(form, "buttonC2C");
                 Assert.Equal("SIGNATURE OK?|Yes|No", string.Join("|", Get<Label>(form, "_lblQuestion").Text,
                     Get<Button>(form, "_btnAnswer1").Text, Get<Button>(form, "_btnAnswer2").Text));
                 Click(form, "_btnAnswer1");
@@ -102,6 +105,8 @@ namespace Mivolin.Tests
         {
             WithForm(() => new HealthpointSimulator(), (form, boxes) =>
             {
+                // Emptied to type anew, the count leaves the preview as it was.
+                Get<TextBox>(form, "_txtItemCount").Text = "";
                 Get<TextBox>(form, "_txtAmount").Text = "2500";
                 Click(form, "_btnAddItem");
                 Assert.Equal("2|12508", Get<TextBox>(form, "_txtItemCount").Text + "|" + Get<TextBox>(form, "_txtTotalAmount").Text);
