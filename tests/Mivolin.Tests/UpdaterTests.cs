@@ -19,6 +19,7 @@ namespace Mivolin.Tests
         private readonly RegistryEditor _registry = new RegistryEditor();
         private readonly string _downloads;
         private readonly int _msiexecRunsBefore = StandIn.MsiexecRuns().Length;
+        private readonly string _failureEndpoint;
 
         public UpdaterRunTests()
         {
@@ -32,10 +33,12 @@ namespace Mivolin.Tests
             _registry.SetRegistryValue(RegistryKeys.INTEGRATION_SERVER_URL, IntegrationServers.PRE_AUGUST2018_PRODUCTION);
             _registry.SetRegistryValue(RegistryKeys.UPDATE_LAST_RUN_TIME, "never");
             _downloads = _registry.GetRegistryValue(RegistryKeys.TTA_UPDATE_MANAGEMENT_DOWNLOAD_LOCATION);
+            _failureEndpoint = _registry.GetRegistryValue(RegistryKeys.TTA_UPDATE_MANAGEMENT_TELEMETRY_FAILED_URL);
         }
 
         public void Dispose()
         {
+            _registry.SetRegistryValue(RegistryKeys.TTA_UPDATE_MANAGEMENT_TELEMETRY_FAILED_URL, _failureEndpoint);
             _registry.SetRegistryValue(RegistryKeys.TTA_UPDATE_MANAGEMENT_ENABLED, "False");
             Environment.ExitCode = 0;
         }
@@ -125,6 +128,20 @@ namespace Mivolin.Tests
             Assert.Single(StandIn.ReceivedBy("deploymentinfo"));
             Assert.Single(StandIn.ReceivedBy("installer"));
             Assert.Equal(2, NewMsiexecRuns().Length);
+        }
+
+        [Fact]
+        public void AFailedTelemetryReportWithNoFailureEndpointFallsBackToTheLegacyList()
+        {
+            _registry.SetRegistryValue(RegistryKeys.TTA_UPDATE_MANAGEMENT_ENABLED, "True");
+            _registry.SetRegistryValue(RegistryKeys.TTA_UPDATE_MANAGEMENT_TELEMETRY_FAILED_URL, "");
+            StandIn.Fail("umtelemetry");
+
+            UpdaterStart.Main(new[] { "/update" });
+
+            Assert.Equal(0, Environment.ExitCode);
+            Assert.Empty(StandIn.ReceivedBy("release"));
+            Assert.Single(StandIn.ReceivedBy("installer"));
         }
     }
 

@@ -62,6 +62,7 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
                 releaseName = _configurationProvider.TtaUpdateManagementUpdateReleaseName;
                 
                 FileToDownload = msiDownloadLinkResponse.Headers.Get("Location");
+                msiDownloadLinkResponse.Close();
                 Logger.InfoFormat("About to download release '{0}' - URL: {1}.", releaseName, FileToDownload);
             }
             catch (WebException e)
@@ -128,30 +129,30 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
         private bool ReportMsiDownloadFailureAgainstUrl(Exception e, string reportUrl, string releaseName,
                                                         NameValueCollection headers, bool includeBody)
         {
-            var url = FileToDownload == null ?
-                _configurationProvider.TtaUpdateManagementReleaseUrl :
-                FileToDownload;
-            string[] tokens = url.Split("?&".ToCharArray());
-            var failedUrl = tokens[0];
-            
-            var httpStatus = GetHttpStatusForFailedDownload(e);
-
-            var targetUrl = reportUrl;
-            var ttaId = _configurationProvider.TtaInstanceId;
-            releaseName = releaseName == null ? "unknown" : releaseName;
-            
-            var request = _requestFactory.BasicRequest(targetUrl, true, headers);
-            
-            request.Method = "POST";
-
-            request.Headers.Add("Error-Class", e.GetType().Name);
-            request.Headers.Add("Error-Message", e.Message);
-            request.Headers.Add("Failed-URL", failedUrl);
-            request.Headers.Add("Failed-HTTP-Status", httpStatus);
-            request.Headers.Add("Release-Name", releaseName);
-
             try
             {
+                var url = FileToDownload == null ?
+                    _configurationProvider.TtaUpdateManagementReleaseUrl :
+                    FileToDownload;
+                string[] tokens = url.Split("?&".ToCharArray());
+                var failedUrl = tokens[0];
+
+                var httpStatus = GetHttpStatusForFailedDownload(e);
+
+                var targetUrl = reportUrl;
+                var ttaId = _configurationProvider.TtaInstanceId;
+                releaseName = releaseName == null ? "unknown" : releaseName;
+
+                var request = _requestFactory.BasicRequest(targetUrl, true, headers);
+
+                request.Method = "POST";
+
+                request.Headers.Add("Error-Class", e.GetType().Name);
+                request.Headers.Add("Error-Message", e.Message);
+                request.Headers.Add("Failed-URL", failedUrl);
+                request.Headers.Add("Failed-HTTP-Status", httpStatus);
+                request.Headers.Add("Release-Name", releaseName);
+
                 byte[] data;
 
                 if(includeBody)
@@ -162,7 +163,10 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
 
                     request.ContentType = "application/x-www-form-urlencoded";
                     request.ContentLength = data.Length;
-                    request.GetRequestStream().Write(data, 0, data.Length);
+                    using (var requestStream = request.GetRequestStream())
+                    {
+                        requestStream.Write(data, 0, data.Length);
+                    }
                 }
                 else
                 {
@@ -170,9 +174,10 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
                 }
 
                 Logger.InfoFormat("Reporting failed MSI download for release '{0}', URL '{1}', httpStatus '{2}'", releaseName, failedUrl, httpStatus);
-                var response = (HttpWebResponse)request.GetResponse();
-
-                Logger.InfoFormat("Reported MSI download failure with status {0}.", response.StatusCode);
+                using (var response = (HttpWebResponse)request.GetResponse())
+                {
+                    Logger.InfoFormat("Reported MSI download failure with status {0}.", response.StatusCode);
+                }
                 return true;
             }
             catch (Exception failEx)

@@ -39,16 +39,20 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
                 request.ContentLength = data.Length;
                 request.ContentType = "application/x-www-form-urlencoded";
                     
-                Stream stream = request.GetRequestStream();
-                stream.Write(data, 0, data.Length);
+                using (Stream stream = request.GetRequestStream())
+                {
+                    stream.Write(data, 0, data.Length);
+                }
 
                 Logger.InfoFormat("Reporting installation status. Process exit code was {0}", exitCode);
                 
-                var webResponse = (HttpWebResponse) request.GetResponse();
-                HttpStatusCode statusCode = webResponse.StatusCode;
-                if (!statusCode.Equals(HttpStatusCode.OK))
+                using (var webResponse = (HttpWebResponse) request.GetResponse())
                 {
-                    throw new WebRequestException(webResponse, statusCode);
+                    HttpStatusCode statusCode = webResponse.StatusCode;
+                    if (!statusCode.Equals(HttpStatusCode.OK))
+                    {
+                        throw new WebRequestException(webResponse, statusCode);
+                    }
                 }
             }
             catch (Exception e)

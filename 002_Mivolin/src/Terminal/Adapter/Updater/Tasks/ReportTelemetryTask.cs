@@ -60,7 +60,10 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
                 webRequest.ContentType = "application/x-www-form-urlencoded";
                 webRequest.Method = "POST";
 
-                webRequest.GetRequestStream().Write(dataStream, 0, dataStream.Length);
+                using (var requestStream = webRequest.GetRequestStream())
+                {
+                    requestStream.Write(dataStream, 0, dataStream.Length);
+                }
 
                 if (webRequest != null)
                 {
@@ -127,19 +130,21 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
         /// </summary>
         private bool ReportTelemetryPostFailure(System.Exception exception, string reportUrl, string failedUrl)
         {
-            var httpStatus = GetHttpStatusForFailedDownload(exception);
-            var request = _requestFactory.BasicRequest(reportUrl, checkMivolinDomain: true, extraHeaders: _updaterTelemetry.GetTelemetryDataAsHttpHeaders());
-            request.Method = "POST";
-            request.ContentLength = 0;
-            request.Headers.Add("Error-Class", exception.GetType().Name);
-            request.Headers.Add("Error-Message", exception.Message);
-            request.Headers.Add("Failed-URL", failedUrl);
-            request.Headers.Add("Failed-HTTP-Status", httpStatus);
-
             try
             {
-                var response = (HttpWebResponse)request.GetResponse();
-                Logger.InfoFormat("Reported failed telemetry upload with status {0}.", response.StatusCode);
+                var httpStatus = GetHttpStatusForFailedDownload(exception);
+                var request = _requestFactory.BasicRequest(reportUrl, checkMivolinDomain: true, extraHeaders: _updaterTelemetry.GetTelemetryDataAsHttpHeaders());
+                request.Method = "POST";
+                request.ContentLength = 0;
+                request.Headers.Add("Error-Class", exception.GetType().Name);
+                request.Headers.Add("Error-Message", exception.Message);
+                request.Headers.Add("Failed-URL", failedUrl);
+                request.Headers.Add("Failed-HTTP-Status", httpStatus);
+
+                using (var response = (HttpWebResponse)request.GetResponse())
+                {
+                    Logger.InfoFormat("Reported failed telemetry upload with status {0}.", response.StatusCode);
+                }
                 return true;
             }
             catch (System.Exception ex)

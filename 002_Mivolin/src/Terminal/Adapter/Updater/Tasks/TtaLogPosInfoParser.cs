@@ -12,22 +12,27 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
 
 			// Make a copy of the file (logging continues to append, so make a copy now to ensure we don't lock the file)
 			var tempFile = Path.GetTempFileName();
-			File.Copy(logPath, tempFile, overwrite: true);
-
-			var logLines = File.ReadAllLines(tempFile);
-
-			// Scans from the end, so the newest POSInformation line in the file wins.
-			for (var lineNo = logLines.Length - 1; lineNo >= 0; lineNo--)
+			try
 			{
-				posInfo = TryParsePosInformation(logLines[lineNo]);
-				if (posInfo != null)
+				File.Copy(logPath, tempFile, overwrite: true);
+
+				var logLines = File.ReadAllLines(tempFile);
+
+				// Scans from the end, so the newest POSInformation line in the file wins.
+				for (var lineNo = logLines.Length - 1; lineNo >= 0; lineNo--)
 				{
-					break;
+					posInfo = TryParsePosInformation(logLines[lineNo]);
+					if (posInfo != null)
+					{
+						break;
+					}
 				}
 			}
-
-			// The temp copy is not deleted if reading throws, so it is left in the temp folder.
-			File.Delete(tempFile);
+			finally
+			{
+				// The temp copy is deleted even if copying or reading throws.
+				File.Delete(tempFile);
+			}
 
 			return posInfo;
 		}
