@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using Microsoft.Win32;
 using Mivolin.Common.Utility;
 using Mivolin.Integ.Domain;
@@ -117,6 +119,60 @@ namespace Mivolin.Tests
             {
                 Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\ProfileList\" + sid, false);
                 Registry.Users.DeleteSubKeyTree(sid, false);
+            }
+        }
+
+        [Fact]
+        public void SettingsWrittenToBothXmlStoresAreReadBackWithThePairingModeVisibility()
+        {
+            TestEnvironment.WriteConfig("MachineBased", "M9", "T9", "KEY9", TwoUsers);
+            var config = Path.Combine(TestEnvironment.ConfigFolder, "config.xml");
+            var telemetry = Path.Combine(TestEnvironment.ConfigFolder, "telemetry.xml");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("<mode>", "<mode visible=\"False\">"));
+            // A copy that lacks the shared MID/TID and pairing elements.
+            File.WriteAllText(telemetry, "<config><ttainstanceid>tta-test-1</ttainstanceid><pairing><mode visible=\"False\">MachineBased</mode></pairing></config>");
+
+            var provider = new ConfigProviderImpl();
+            provider.TtaUpdateManagementUpdateReleaseName = "TTA-9.9";
+            provider.DefaultMerchantID = "M10";
+
+            var copy = new XmlConfigProvider("telemetry.xml", true);
+            Assert.Equal("TTA-9.9|M10", copy.UpdateReleaseName + "|" + copy.DefaultMerchantID);
+            Assert.False(copy.IsParingModeVisible);
+            Assert.False(new ConfigProviderImpl().IsPairingModeVisible);
+        }
+
+        [Fact]
+        public void AConfigReadWhileAnotherProcessWritesItIsReadWhole()
+        {
+            TestEnvironment.WriteConfig("MachineBased", "M9", "T9", "KEY9", TwoUsers);
+            var config = Path.Combine(TestEnvironment.ConfigFolder, "config.xml");
+            var whole = File.ReadAllText(config);
+            File.WriteAllText(config, whole.Substring(0, whole.Length / 2));
+            var writer = new Thread(() =>
+            {
+                Thread.Sleep(200);
+                File.WriteAllText(config, whole);
+            });
+
+            writer.Start();
+            var merchant = new XmlConfigProvider().DefaultMerchantID;
+            writer.Join();
+
+            Assert.Equal("M9", merchant);
+        }
+
+        [Fact]
+        public void ASettingThatCannotBeWrittenFailsTheSetter()
+        {
+            TestEnvironment.WriteConfig("MachineBased", "M9", "T9", "KEY9", TwoUsers);
+            var telemetry = Path.Combine(TestEnvironment.ConfigFolder, "telemetry.xml");
+            File.SetLastWriteTime(telemetry, DateTime.Now.AddSeconds(-1));
+            var copy = new XmlConfigProvider("telemetry.xml", true);
+
+            using (File.Open(telemetry, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                Assert.Throws<IOException>(() => copy.LogFileUploadUrl = "https://logs.paygate.example/");
             }
         }
 

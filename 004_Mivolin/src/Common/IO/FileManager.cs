@@ -32,9 +32,10 @@ namespace Mivolin.Common.IO
             // target is never left partly written. For example, "orders.xml" is staged as
             // "orders.xmltemp", and any file already at that name is overwritten.
             var tempFileNameForNow = filename + "temp";
-            var sw = File.CreateText(tempFileNameForNow);
-            sw.Write(text);
-            sw.Close();
+            using (var sw = File.CreateText(tempFileNameForNow))
+            {
+                sw.Write(text);
+            }
             
             MoveFile(tempFileNameForNow, filename);
         }

@@ -36,10 +36,13 @@ namespace Mivolin.Common.Network
                 request.Headers.Add(extraHeaders);
             }
 
-            var response = request.GetResponse();
-            var xmlDocument = new XmlDocument();
-            xmlDocument.LoadXml(new StreamReader(response.GetResponseStream()).ReadToEnd());
-            return xmlDocument;
+            using (var response = request.GetResponse())
+            using (var reader = new StreamReader(response.GetResponseStream()))
+            {
+                var xmlDocument = new XmlDocument();
+                xmlDocument.LoadXml(reader.ReadToEnd());
+                return xmlDocument;
+            }
         }
 
         /// <summary>

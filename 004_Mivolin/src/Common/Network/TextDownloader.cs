@@ -18,7 +18,11 @@ namespace Mivolin.Common.Network
 
             // Trailing CR and LF are stripped, so "OK\r\n" comes back as "OK". The 30-second
             // timeouts from BasicRequest apply.
-            return new StreamReader(request.GetResponse().GetResponseStream()).ReadToEnd().TrimEnd(new[] { '\r', '\n' });
+            using (var response = request.GetResponse())
+            using (var reader = new StreamReader(response.GetResponseStream()))
+            {
+                return reader.ReadToEnd().TrimEnd(new[] { '\r', '\n' });
+            }
         }
     }
 }

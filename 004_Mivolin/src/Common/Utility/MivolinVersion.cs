@@ -96,7 +96,7 @@ namespace Mivolin.Common.Utility
 
         public override int GetHashCode()
         {
-            return versionNumber.GetHashCode();
+            return ((_major * 397 ^ _minor) * 397 ^ _build) * 397 ^ _revision;
         }
 
         public static bool operator ==(MivolinVersion left, MivolinVersion right)

@@ -151,6 +151,11 @@ namespace Mivolin.Integ.Domain
             return Equals((POSInformation) obj);
         }
 
+        public override int GetHashCode()
+        {
+            return (_productVendor + "|" + _productName + "|" + _productVersion + "|" + _siteReference).GetHashCode();
+        }
+
         public override string ToString()
         {
             return $"POSInfo[{ProductName}, {ProductVendor}, {ProductVersion}, {SiteReference}]";

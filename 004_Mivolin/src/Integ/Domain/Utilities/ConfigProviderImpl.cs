@@ -359,7 +359,7 @@ namespace Mivolin.Integ.Domain.Utilities
 
         /// <summary>
         /// Getting this value can write: when either XML store is missing the instance id, it is
-        /// copied in from the registry. The setter updates only the main XML store.
+        /// copied in from the registry. The setter updates both XML stores.
         /// </summary>
         public string TtaInstanceId
         {
@@ -380,6 +380,7 @@ namespace Mivolin.Integ.Domain.Utilities
             set
             {
                 xmlCfgProvider.TtaInstanceId = value;
+                fossickerXmlProvider.TtaInstanceId = value;
             }
 
         }

@@ -28,6 +28,18 @@ namespace Mivolin.Integ.Domain.Utilities
 
         private const int RetryLimit = 3;
 
+        /// <summary>
+        /// Settings kept in elements of their own name under the root.
+        /// </summary>
+        private static readonly string[] NamedConfigElements =
+        {
+            "TtaUpdateManagementEnabled", "TtaUpdateManagementTelemetryUrl", "TtaUpdateManagementReleaseUrl",
+            "TtaUpdateManagementTelemetryTapUrl", "TtaUpdateManagementDeploymentInfoUrl", "TtaUpdateManagementMsiDownloadFailedUrl",
+            "TtaUpdateManagementOnPremFailureEndpoint", "TtaUpdateManagementDownloadLocation", "UpdateReleaseName",
+            "LogFileUploadUrl", "FileWatcherDirectory", "FileWatcherInterfaceEnabled", "LastTransactionAmount",
+            "LastTransactionType", "LastTransactionCashoutAmount", "LastTransactionError"
+        };
+
         public string
             LastTransactionID; //never write these to the file
 
@@ -711,6 +723,15 @@ namespace Mivolin.Integ.Domain.Utilities
                 {
                     configMap.Add("telemetryfrequencyinseconds", telemetryfrequencyinseconds.InnerText);
                 }
+
+                foreach (var elementName in NamedConfigElements)
+                {
+                    var namedNode = xmlDocument.SelectSingleNode("//" + elementName);
+                    if (namedNode != null)
+                    {
+                        configMap.Add(elementName, namedNode.InnerText);
+                    }
+                }
             }
 
             updateSyncTime();
@@ -761,7 +782,7 @@ namespace Mivolin.Integ.Domain.Utilities
                 }
                 catch (XmlException)
                 {
-                    // Ignore exception and return default.
+                    // Still malformed after the retries: ignore exception and return default.
                     return null;
                 }
                 return xml;
@@ -778,7 +799,7 @@ namespace Mivolin.Integ.Domain.Utilities
                     action();
                     return;
                 }
-                catch (IOException)
+                catch (Exception e) when (e is IOException || e is XmlException)
                 {
                     if (retries >= retryLimit)
                     {
@@ -787,8 +808,8 @@ namespace Mivolin.Integ.Domain.Utilities
 
                     // Sleep for 500, 1000 then 1500 miliseconds.
                     Thread.Sleep(500 * (retries + 1));
-                    // The file may be accessed by another process, give it some time
-                    // and then retry.
+                    // The file may be accessed by another process, or read half-written while
+                    // another process saves it; give it some time and then retry.
                 }
             }
         }
@@ -841,22 +862,16 @@ namespace Mivolin.Integ.Domain.Utilities
 
         private void persistFileToDisk()
         {
-            try
+            if (updateFileEnabled)
             {
-                if (updateFileEnabled)
-                {
-                    UpdateConfigXmlToDisk();
-                }
-                else
-                {
-                    WriteConfigXmlToDisk();
-                }
+                UpdateConfigXmlToDisk();
+            }
+            else
+            {
+                WriteConfigXmlToDisk();
+            }
 
-                updateSyncTime();
-            }
-            catch (Exception)
-            {
-            }
+            updateSyncTime();
         }
 
         private void PopulateRemoteDevicePairingXmlNodes(XmlDocument xmlDocument, XmlElement pairingElement)
@@ -908,6 +923,11 @@ namespace Mivolin.Integ.Domain.Utilities
             //Shared Mid Tid List 
             var copyOfSharedMidTids = new Dictionary<string, string>(SharedMidTids);
             var sharedMidTidsElement = xmlDocument.GetElementsByTagName("sharedmidtids").Item(0) as XmlElement;
+            if (sharedMidTidsElement == null)
+            {
+                sharedMidTidsElement = xmlDocument.CreateElement("sharedmidtids");
+                config.AppendChild(sharedMidTidsElement);
+            }
 
             sharedMidTidsElement.SetAttribute("migrated", SharedMidTidMigrated.ToString());
             sharedMidTidsElement.IsEmpty = true;
@@ -925,9 +945,15 @@ namespace Mivolin.Integ.Domain.Utilities
             }
 
             var pairingElement = xmlDocument.GetElementsByTagName("pairing").Item(0) as XmlElement;
+            if (pairingElement == null)
+            {
+                pairingElement = xmlDocument.CreateElement("pairing");
+                config.AppendChild(pairingElement);
+            }
             pairingElement.RemoveAll();
 
             UpdateConfigElement("mode", "pairingMode", xmlDocument, pairingElement);
+            SetPairingModeVisibleAttribute(pairingElement);
             if (PairingMode == RemoteDeviceBased)
             {
                 PopulateRemoteDevicePairingXmlNodes(xmlDocument, pairingElement);
@@ -962,6 +988,10 @@ namespace Mivolin.Integ.Domain.Utilities
 
             UpdateConfigElement("telemetryfrequencyinseconds", xmlDocument, config);
             UpdateConfigElement("telemetrylastsendtimeinseconds", xmlDocument, config);
+            foreach (var elementName in NamedConfigElements)
+            {
+                UpdateConfigElement(elementName, xmlDocument, config);
+            }
 
             ExecuteWithRetry(() => xmlDocument.Save(ConfigPath), RetryLimit);
         }
@@ -1002,6 +1032,7 @@ namespace Mivolin.Integ.Domain.Utilities
             }
 
             AppendConfigElement("mode", "pairingMode", xmlDocument, pairing);
+            SetPairingModeVisibleAttribute(pairing);
             if (PairingMode == RemoteDeviceBased)
             {
                 PopulateRemoteDevicePairingXmlNodes(xmlDocument, pairing);
@@ -1027,8 +1058,21 @@ namespace Mivolin.Integ.Domain.Utilities
 
             AppendConfigElement("telemetryfrequencyinseconds", xmlDocument, config);
             AppendConfigElement("telemetrylastsendtimeinseconds", xmlDocument, config);
+            foreach (var elementName in NamedConfigElements)
+            {
+                AppendConfigElement(elementName, xmlDocument, config);
+            }
 
             ExecuteWithRetry(() => xmlDocument.Save(ConfigPath), RetryLimit);
+        }
+
+        private void SetPairingModeVisibleAttribute(XmlElement pairingElement)
+        {
+            var modeElement = pairingElement.GetElementsByTagName("mode").Item(0) as XmlElement;
+            if (modeElement != null && configValues.ContainsKey("isPairingModeVisible"))
+            {
+                modeElement.SetAttribute("visible", configValues["isPairingModeVisible"]);
+            }
         }
 
         private IEnumerable<XmlNode> GetRemoteDevicePairingNodes()

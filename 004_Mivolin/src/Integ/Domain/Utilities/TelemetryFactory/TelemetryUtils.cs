@@ -116,10 +116,13 @@ namespace Mivolin.Integ.Domain.Utilities.TelemetryFactory
                                         frameworkVersions.Add(versionNumber);
                                     }
                                 }
+                                subKey.Close();
                             }
                         }
+                        versionKey.Close();
                     }
                 }
+                ndpKey.Close();
             }
             return frameworkVersions;
         }
@@ -148,6 +151,7 @@ namespace Mivolin.Integ.Domain.Utilities.TelemetryFactory
 
             // If registry does not contain a Release value the default of -1 is returned.
             var releaseDword = (int)installedVersions.GetValue("Release", -1);
+            installedVersions.Close();
             if (releaseDword == -1)
                 return "v4.5+ Not Installed";
 

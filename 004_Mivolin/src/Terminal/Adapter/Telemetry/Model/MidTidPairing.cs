@@ -80,7 +80,7 @@ namespace Mivolin.Terminal.Adapter.Telemetry.Model
 
         public override string ToString()
         {
-            return "MidTidPairing { Mid: " + Mid + " , Tids: [" + string.Join(", ", tids.ToArray()) + "] }}";
+            return "MidTidPairing { Mid: " + Mid + " , Tids: [" + string.Join(", ", tids.ToArray()) + "] }";
         }
     }
 }

@@ -87,7 +87,10 @@ namespace Mivolin.Terminal.Adapter.Telemetry.Utilities
                 request.ContentType = "application/json";
                 request.Method = "PUT";
                 
-                request.GetRequestStream().Write(data, 0, data.Length);
+                using (var requestStream = request.GetRequestStream())
+                {
+                    requestStream.Write(data, 0, data.Length);
+                }
 
                 response = (System.Net.HttpWebResponse)request.GetResponse();
 

@@ -14,17 +14,23 @@ namespace Mivolin.Terminal.Adapter.Telemetry.Utilities
             // Reads a temporary copy so the live log, possibly held open by its writer, is not
             // read directly; the copy is deleted afterwards.
             string path = Path.GetTempFileName();
-            File.Copy(logPath, path, true);
-            string[] lines = File.ReadAllLines(path);
-
-            // Scans from the last line back so the most recent POS entry wins.
-            for (var i = lines.Length - 1; i >= 0; i--)
+            try
             {
-                info = TryParsePosInformation(lines[i]);
-                if (info != null) break;
+                File.Copy(logPath, path, true);
+                string[] lines = File.ReadAllLines(path);
+
+                // Scans from the last line back so the most recent POS entry wins.
+                for (var i = lines.Length - 1; i >= 0; i--)
+                {
+                    info = TryParsePosInformation(lines[i]);
+                    if (info != null) break;
+                }
             }
-            // Skipped if reading throws, leaving the temporary file behind.
-            File.Delete(path);
+            finally
+            {
+                // Also run if copying or reading throws, so no temporary file is left behind.
+                File.Delete(path);
+            }
 
             return info;
         }
