@@ -138,7 +138,7 @@ namespace Mivolin.Tests
         }
 
         [Fact]
-        public void UpdateIsOverdueOnlyAfterADay()
+        public void UpdateIsOverdueAfterADayAndAFossickerRunAfterItsDuration()
         {
             var time = new ServiceTime();
 
