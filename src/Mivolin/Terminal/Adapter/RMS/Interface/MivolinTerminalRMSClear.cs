@@ -32,7 +32,7 @@ public class MivolinTerminalRMSClear : MivolinTerminalRMSClear._MivolinTerminalR
 	/// Builds and installs the container on every construction, then replaces the null logger with
 	/// the resolved one.
 	/// </summary>
-	public MivolinTerminalRMSClear() : base()
+	public MivolinTerminalRMSClear()
 	{
 		Logger = new NullLogger();
 		RegistryEditor = new RegistryEditor();
@@ -48,13 +48,13 @@ public class MivolinTerminalRMSClear : MivolinTerminalRMSClear._MivolinTerminalR
 	/// </summary>
 	public bool Process(ref object Session)
 	{
-		Logger.InfoFormat("RMS: MivolinTerminalRMSClear.Process() Hook Received Call", new object[0]);
+		Logger.InfoFormat("RMS: MivolinTerminalRMSClear.Process() Hook Received Call");
 		// Kept so ClearReceipts can write to the session variable.
 		_session = RuntimeHelpers.GetObjectValue(Session);
-		RegistryEditor.DeleteLocalMachineRegistryKey("HKEY_LOCAL_MACHINE\\SOFTWARE\\Mivolin\\RMS.Interface\\System\\CashoutTotals");
-		RegistryEditor.DeleteLocalMachineRegistryKey("HKEY_LOCAL_MACHINE\\SOFTWARE\\Mivolin\\RMS.Interface\\System\\TotalsProcessed");
+		RegistryEditor.DeleteLocalMachineRegistryKey(RegistryKeysVB.CASHOUT_TOTALS_REGISTRY_LOCATION);
+		RegistryEditor.DeleteLocalMachineRegistryKey(RegistryKeysVB.TOTALS_PROCESSED_REGISTRY_LOCATION);
 		ClearReceipts();
-		Logger.InfoFormat("RMS: MivolinTerminalRMSClear.Process() Hook Successfully completed", new object[0]);
+		Logger.InfoFormat("RMS: MivolinTerminalRMSClear.Process() Hook Successfully completed");
 		return true;
 	}
 
@@ -62,11 +62,11 @@ public class MivolinTerminalRMSClear : MivolinTerminalRMSClear._MivolinTerminalR
 	{
 		// Defaults to -1 when the index is missing or unreadable, which the range check below
 		// skips.
-		int receiptOffsetIndex = Conversions.ToInteger(Math.Round(RegistryHelper.GetIntegerAmount("HKEY_CURRENT_USER\\SOFTWARE\\Mivolin\\RMS.Interface\\Receipt.Variable.Index", -1)));
+		int receiptOffsetIndex = Conversions.ToInteger(Math.Round(RegistryHelper.GetIntegerAmount(RegistryKeysVB.RMS_RECEIPT_VARIABLE, -1)));
 		// Only indexes 1 to 10 are cleared.
 		if (receiptOffsetIndex > 0 & receiptOffsetIndex < 11)
 		{
-			UpdateSessionVariable_WithConsiderationForC(receiptOffsetIndex, string.Empty);
+			UpdateSessionVariable(receiptOffsetIndex, string.Empty);
 		}
 	}
 
@@ -74,7 +74,7 @@ public class MivolinTerminalRMSClear : MivolinTerminalRMSClear._MivolinTerminalR
 	/// First tries Variable as a settable indexed property; if that throws, calls Variable as a
 	/// method with the same arguments and copies any by-ref results back into the locals.
 	/// </summary>
-	private void UpdateSessionVariable_WithConsiderationForC(int index, string value)
+	private void UpdateSessionVariable(int index, string value)
 	{
 		try
 		{
@@ -84,20 +84,16 @@ public class MivolinTerminalRMSClear : MivolinTerminalRMSClear._MivolinTerminalR
 		{
 			// Keeps the VB Err state in line with the handled exception until cleared below.
 			ProjectData.SetProjectError(ex);
-			object instance = _session;
-			string memberName = "Variable";
-			object[] variableArguments = new object[2]{ index, value };
-			object[] arguments = variableArguments;
-			object[] argumentsCopy = variableArguments;
+			object[] arguments = new object[2] { index, value };
 			bool[] copyback = new bool[2] { true, true };
-			NewLateBinding.LateCall(instance, null, memberName, arguments, null, null, copyback, true);
+			NewLateBinding.LateCall(_session, null, "Variable", arguments, null, null, copyback, true);
 			if (copyback[0])
 			{
-				index = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(argumentsCopy[0]), typeof(int));
+				index = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(arguments[0]), typeof(int));
 			}
 			if (copyback[1])
 			{
-				value = (string)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(argumentsCopy[1]), typeof(string));
+				value = (string)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(arguments[1]), typeof(string));
 			}
 			ProjectData.ClearProjectError();
 		}

@@ -26,7 +26,7 @@ public class MivolinTerminalRMSInterface : MivolinTerminalRMSInterface._MivolinT
 
 	public const string EventsId = "923f879c-c95a-486b-8c87-fab6eb7daa00";
 
-	public IMessageBoxProvider MessageBoxProivder;
+	public IMessageBoxProvider MessageBoxProvider;
 
 	public IRegistryHelper RegistryHelper;
 
@@ -40,14 +40,14 @@ public class MivolinTerminalRMSInterface : MivolinTerminalRMSInterface._MivolinT
 
 	private IReceiptHandler ReceiptHandler;
 
-	public MivolinTerminalRMSInterface() : base()
+	public MivolinTerminalRMSInterface()
 	{
 		Logger = new NullLogger();
 		ContainerBuilder containerBuilder = new ContainerBuilder();
 		IoC.Initialise(containerBuilder.Build());
 		Logger = IoC.Resolve<ILog>();
 		RegistryHelper = IoC.Resolve<IRegistryHelper>();
-		MessageBoxProivder = IoC.Resolve<IMessageBoxProvider>();
+		MessageBoxProvider = IoC.Resolve<IMessageBoxProvider>();
 	}
 
 	/// <summary>
@@ -62,19 +62,14 @@ public class MivolinTerminalRMSInterface : MivolinTerminalRMSInterface._MivolinT
 		object transaction = RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(Session, null, "Transaction", new object[0], null, null, null));
 		// Logged before and after processing so the log shows the change to each tender.
 		LogAllTenders(RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(transaction, null, "Tenders", new object[0], null, null, null)));
-		IMultipleTenderProcessor multipleTenderProcessor = MultipleTenderProcessor;
-		object instance = transaction;
-		object value = RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(instance, null, "Tenders", new object[0], null, null, null));
-		bool processedTenderSuccessfully = multipleTenderProcessor.ProcessAllTenders(ref value, _validTenderNames, _cashoutTurnedOn);
-		NewLateBinding.LateSetComplex(instance, null, "Tenders", new object[1] { RuntimeHelpers.GetObjectValue(value) }, null, null, true, false);
-		bool allTendersProcessedSuccessfully = processedTenderSuccessfully;
+		object tenders = RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(transaction, null, "Tenders", new object[0], null, null, null));
+		bool allTendersProcessedSuccessfully = MultipleTenderProcessor.ProcessAllTenders(ref tenders, _validTenderNames, _cashoutTurnedOn);
+		NewLateBinding.LateSetComplex(transaction, null, "Tenders", new object[1] { RuntimeHelpers.GetObjectValue(tenders) }, null, null, true, false);
 		if (allTendersProcessedSuccessfully)
 		{
-			MivolinTerminalRMSInterface mivolinTerminalRMSInterface = this;
-			value = transaction;
-			instance = RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(value, null, "Tenders", new object[0], null, null, null));
-			mivolinTerminalRMSInterface.PutCashoutInTenders(ref instance);
-			NewLateBinding.LateSetComplex(value, null, "Tenders", new object[1] { RuntimeHelpers.GetObjectValue(instance) }, null, null, true, false);
+			tenders = RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(transaction, null, "Tenders", new object[0], null, null, null));
+			PutCashoutInTenders(ref tenders);
+			NewLateBinding.LateSetComplex(transaction, null, "Tenders", new object[1] { RuntimeHelpers.GetObjectValue(tenders) }, null, null, true, false);
 		}
 		LogAllTenders(RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(transaction, null, "Tenders", new object[0], null, null, null)));
 		LogResult(allTendersProcessedSuccessfully);
@@ -84,13 +79,13 @@ public class MivolinTerminalRMSInterface : MivolinTerminalRMSInterface._MivolinT
 	private void SetTenderValidTenderNames()
 	{
 		// Names are lower-cased and trimmed; with no registry value the list holds just "mivolin".
-		_validTenderNames = RegistryHelper.ConvertStringHiveToList("HKEY_LOCAL_MACHINE\\SOFTWARE\\Mivolin\\RMS.Interface\\TenderTypes", "mivolin");
+		_validTenderNames = RegistryHelper.ConvertStringHiveToList(RegistryKeysVB.MIVOLIN_TENDERS_REGISTRY_LOCATION, "mivolin");
 	}
 
 	private void SetCashoutTurnedOn()
 	{
 		// With no registry value the list holds a single empty string.
-		_cashoutTurnedOn = RegistryHelper.ConvertStringHiveToList("HKEY_LOCAL_MACHINE\\SOFTWARE\\Mivolin\\RMS.Interface\\TendersWithCashout", string.Empty);
+		_cashoutTurnedOn = RegistryHelper.ConvertStringHiveToList(RegistryKeysVB.CASHOUT_TENDERS_REGISTRY_LOCATION, string.Empty);
 	}
 
 	/// <summary>
@@ -112,7 +107,7 @@ public class MivolinTerminalRMSInterface : MivolinTerminalRMSInterface._MivolinT
 				continue;
 			}
 			// Tenders with no stored total get 0, leaving their amounts unchanged.
-			int cashoutAmount = Conversions.ToInteger(Math.Round(RegistryHelper.GetIntegerAmount("HKEY_LOCAL_MACHINE\\SOFTWARE\\Mivolin\\RMS.Interface\\System\\CashoutTotals", Conversions.ToString(NewLateBinding.LateGet(tender, null, "Key", new object[0], null, null, null)), 0)));
+			int cashoutAmount = Conversions.ToInteger(Math.Round(RegistryHelper.GetIntegerAmount(RegistryKeysVB.CASHOUT_TOTALS_REGISTRY_LOCATION, Conversions.ToString(NewLateBinding.LateGet(tender, null, "Key", new object[0], null, null, null)), 0)));
 			Logger.InfoFormat("RMS: Putting Cashout amount of ${0} in {1} Tender to go back to RMS", cashoutAmount, RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(NewLateBinding.LateGet(tender, null, "Descriptor", new object[0], null, null, null), null, "Description", new object[0], null, null, null)));
 			NewLateBinding.LateSet(tender, null, "AmountIn", new object[1]
 				{
@@ -149,7 +144,7 @@ public class MivolinTerminalRMSInterface : MivolinTerminalRMSInterface._MivolinT
 		return returnTender;
 	}
 
-	[CoverageExAttribute]
+	[CoverageEx]
 	private void SetupValues(ref object session)
 	{
 		SetTenderValidTenderNames();
@@ -171,12 +166,12 @@ public class MivolinTerminalRMSInterface : MivolinTerminalRMSInterface._MivolinT
 
 	private void LogAllTenders(object tenders)
 	{
-		Logger.InfoFormat("RMS: All Tenders listed Below:", new object[0]);
+		Logger.InfoFormat("RMS: All Tenders listed Below:");
 		foreach (object tender in (IEnumerable)tenders)
 		{
 			Logger.InfoFormat("RMS: Tender Info Desc: {0}, Key: {1}, AmountIn: {2}, AmountOut: {3}", RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(NewLateBinding.LateGet(tender, null, "Descriptor", new object[0], null, null, null), null, "Description", new object[0], null, null, null)), RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(tender, null, "Key", new object[0], null, null, null)), RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(tender, null, "AmountIn", new object[0], null, null, null)), RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(tender, null, "AmountOut", new object[0], null, null, null)));
 		}
-		Logger.InfoFormat("RMS: All Tenders list finished", new object[0]);
+		Logger.InfoFormat("RMS: All Tenders list finished");
 	}
 
 	/// <summary>
@@ -188,7 +183,7 @@ public class MivolinTerminalRMSInterface : MivolinTerminalRMSInterface._MivolinT
 		string result = string.Empty;
 		foreach (string item in tenderNames)
 		{
-			result = Conversions.ToString(Operators.AddObject(result, Operators.AddObject(Operators.AddObject("'", item), "', ")));
+			result += "'" + item + "', ";
 		}
 		return result.Trim().Trim(',');
 	}

@@ -4,10 +4,9 @@ using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 
 /// <summary>
-/// Registry paths shared by the hooks; several call sites repeat these strings as literals, so a
-/// change here must be mirrored there.
+/// Registry paths shared by the hooks.
 /// </summary>
-public class RegistryKeysVB : object
+public class RegistryKeysVB
 {
 	public const string MIVOLIN_TENDERS_REGISTRY_LOCATION = "HKEY_LOCAL_MACHINE\\SOFTWARE\\Mivolin\\RMS.Interface\\TenderTypes";
 

@@ -21,7 +21,7 @@ public class TenderProcessor : ITenderProcessor
 
 	public ILog LoggerProperty { [CoverageExAttribute] set => Logger = value; }
 
-	public TenderProcessor(IMessageBoxProvider messageBoxProvider, ITTAManager mivolinManager, IRegistryHelper registryHelper) : base()
+	public TenderProcessor(IMessageBoxProvider messageBoxProvider, ITTAManager mivolinManager, IRegistryHelper registryHelper)
 	{
 		_amountFromPreviousTries = 0;
 		Logger = new NullLogger();
@@ -50,7 +50,7 @@ public class TenderProcessor : ITenderProcessor
 		{
 			return true;
 		}
-		if (Conversions.ToBoolean(TenderAmountsInValid(RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(tender, null, "AmountIn", new object[0], null, null, null)), RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(tender, null, "AmountOut", new object[0], null, null, null)))))
+		if (Conversions.ToBoolean(TenderAmountsInvalid(RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(tender, null, "AmountIn", new object[0], null, null, null)), RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(tender, null, "AmountOut", new object[0], null, null, null)))))
 		{
 			Logger.InfoFormat("RMS: Tender Invalid Desc: {0}, Key: {1} AmountIn: {2}, AmountOut: {3}", RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(NewLateBinding.LateGet(tender, null, "Descriptor", new object[0], null, null, null), null, "Description", new object[0], null, null, null)), RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(tender, null, "Key", new object[0], null, null, null)), RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(tender, null, "AmountIn", new object[0], null, null, null)), RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(tender, null, "AmountOut", new object[0], null, null, null)));
 			return false;
@@ -95,7 +95,7 @@ public class TenderProcessor : ITenderProcessor
 		// terminal approved.
 		if (tenderProcessedSuccessfully & cashoutAmountCents > 0)
 		{
-			AddCashoutToRegistry(Conversions.ToString(NewLateBinding.LateGet(tender, null, "Key", new object[0], null, null, null)), Conversions.ToInteger(cashoutAmount));
+			AddCashoutToRegistry(Conversions.ToString(NewLateBinding.LateGet(tender, null, "Key", new object[0], null, null, null)), cashoutAmount);
 		}
 		return tenderProcessedSuccessfully;
 
@@ -103,17 +103,15 @@ public class TenderProcessor : ITenderProcessor
 
 	private double GetCashoutAmount(object tender)
 	{
-		double cashoutAmount = 0.0;
 		string prompt = string.Format("Processing tender: {0}{1}Amount: ${2}{1}Please enter cashout amount", RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(NewLateBinding.LateGet(tender, null, "Descriptor", new object[0], null, null, null), null, "Description", new object[0], null, null, null)), Environment.NewLine, RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(tender, null, "AmountIn", new object[0], null, null, null)));
 		// "0" is the default shown in the input box.
-		cashoutAmount = this.MessageBoxProvider.ShowInputBox(prompt, "Mivolin Terminal Adapter", "0");
-		return cashoutAmount;
+		return MessageBoxProvider.ShowInputBox(prompt, "Mivolin Terminal Adapter", "0");
 	}
 
 	/// <summary>
 	/// True only when both amounts are positive at once.
 	/// </summary>
-	private object TenderAmountsInValid(object amountIn, object amountOut)
+	private object TenderAmountsInvalid(object amountIn, object amountOut)
 	{
 		return Operators.AndObject(Operators.CompareObjectGreater(amountIn, 0, false), Operators.CompareObjectGreater(amountOut, 0, false));
 	}
@@ -128,6 +126,6 @@ public class TenderProcessor : ITenderProcessor
 	/// </summary>
 	private void AddCashoutToRegistry(string tenderKey, double cashoutAmount)
 	{
-		_registryHelper.SetIntegerAmount("HKEY_LOCAL_MACHINE\\SOFTWARE\\Mivolin\\RMS.Interface\\System\\CashoutTotals", tenderKey, cashoutAmount);
+		_registryHelper.SetIntegerAmount(RegistryKeysVB.CASHOUT_TOTALS_REGISTRY_LOCATION, tenderKey, cashoutAmount);
 	}
 }

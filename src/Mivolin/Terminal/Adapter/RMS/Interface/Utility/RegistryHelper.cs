@@ -12,7 +12,7 @@ namespace Mivolin.Terminal.Adapter.RMS.Interface.Utility
 	{
 		public IRegistryEditor RegistryEditor;
 
-		public RegistryHelper() : base()
+		public RegistryHelper()
 		{
 			RegistryEditor = new RegistryEditor();
 		}
@@ -25,14 +25,13 @@ namespace Mivolin.Terminal.Adapter.RMS.Interface.Utility
 		{
 			List<string> result = new List<string>();
 			var val = RegistryEditor.GetRegistryValueOrDefault(key, defaultValue).ToLower();
-			string[] array = val.Split(char.Parse(","));
-			string[] array2 = array;
-			int num = 0;
-			while (num < array2.Length)
+			string[] keyValues = val.Split(',');
+			int index = 0;
+			while (index < keyValues.Length)
 			{
-				string keyValue = array2[num];
+				string keyValue = keyValues[index];
 				result.Add(keyValue.Trim());
-				num = checked(num + 1);
+				index = checked(index + 1);
 			}
 			return result;
 		}
