@@ -398,11 +398,11 @@ namespace Mivolin.Integ.Domain.Utilities
             // migrated independently.
             if (!xmlCfgProvider.SharedMidTidMigrated)
             {
-                var userMidTidTidKeys = regCfgProvider.GetUserMidTidTerminalKeyForAllUsers();
+                var userMidTidTerminalKeys = regCfgProvider.GetUserMidTidTerminalKeyForAllUsers();
 
-                foreach (var username in userMidTidTidKeys.Keys)
+                foreach (var username in userMidTidTerminalKeys.Keys)
                 {
-                    var user = userMidTidTidKeys[username];
+                    var user = userMidTidTerminalKeys[username];
                     // MID and TID are stored as "MID,TID", so a comma inside either value would
                     // corrupt the pair.
                     xmlCfgProvider.AddMidTidForUser(username, user.First + "," + user.Second);
@@ -414,11 +414,11 @@ namespace Mivolin.Integ.Domain.Utilities
 
             if (!fossickerXmlProvider.SharedMidTidMigrated)
             {
-                var userMidTidTidKeys = regCfgProvider.GetUserMidTidTerminalKeyForAllUsers();
+                var userMidTidTerminalKeys = regCfgProvider.GetUserMidTidTerminalKeyForAllUsers();
 
-                foreach (var username in userMidTidTidKeys.Keys)
+                foreach (var username in userMidTidTerminalKeys.Keys)
                 {
-                    var user = userMidTidTidKeys[username];
+                    var user = userMidTidTerminalKeys[username];
                     fossickerXmlProvider.AddMidTidForUser(username, user.First + "," + user.Second);
                     fossickerXmlProvider.AddIntegrationKeyForUser(username, (string)user.Third);
                 }

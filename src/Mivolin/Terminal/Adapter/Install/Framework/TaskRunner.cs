@@ -41,7 +41,7 @@ namespace Mivolin.Terminal.Adapter.Install.Framework
                 RunTaskCleanUp(task);
 
                 if (result.Stopped) NotifyStop(result.Message);
-                if (result.Failed) NotifiyError(result.Message);
+                if (result.Failed) NotifyError(result.Message);
 
                 // The first failed or stopped task ends the run; later tasks never execute and
                 // their values are not merged.
@@ -49,7 +49,7 @@ namespace Mivolin.Terminal.Adapter.Install.Framework
                 {
                     break;
                 }
-                if (result.HasWarning) NotifiyWarning(result.Message);
+                if (result.HasWarning) NotifyWarning(result.Message);
 
                 if (result.Values != null)
                     _values = MergeValues(Values, result.Values);
@@ -67,13 +67,13 @@ namespace Mivolin.Terminal.Adapter.Install.Framework
             return task.Execute();
         }
 
-        public void NotifiyWarning(string message)
+        public void NotifyWarning(string message)
         {
             if (_displayPopups) MessageBox.Show(message, _programName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             EventLog.WriteEntry(_programName, message, EventLogEntryType.Warning);
         }
 
-        public void NotifiyError(string message)
+        public void NotifyError(string message)
         {
             if (_displayPopups) MessageBox.Show(message, _programName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             EventLog.WriteEntry(_programName, message, EventLogEntryType.Error);

@@ -32,9 +32,9 @@ namespace Mivolin.Terminal.Adapter.Updater.Utilities
             // "*" in the exclude list means exclude everyone except the included ones. With
             // neither, no update is applied.
             if (ContainsMid(includeValues, "*"))
-                updateApply = UpdateAlgorithmn(mid, tid, includeValues, excludeValues);
+                updateApply = UpdateAlgorithm(mid, tid, includeValues, excludeValues);
             else if (ContainsMid(excludeValues, "*"))
-                updateApply = !UpdateAlgorithmn(mid, tid, excludeValues, includeValues);
+                updateApply = !UpdateAlgorithm(mid, tid, excludeValues, includeValues);
 
             return updateApply;
         }
@@ -61,7 +61,7 @@ namespace Mivolin.Terminal.Adapter.Updater.Utilities
         /// Returns true unless the non-starred list matches this mid, either with the same tid or
         /// with tid "*". A "*" tid can be overridden by an exact mid/tid match in the starred list.
         /// </summary>
-        private bool UpdateAlgorithmn(string mid, string tid,
+        private bool UpdateAlgorithm(string mid, string tid,
             IEnumerable<PosDetail> staredList,
             IEnumerable<PosDetail> nonStaredList)
         {
