@@ -159,7 +159,7 @@ namespace Mivolin.Integ.Domain.Utilities
             // The install directory is concatenated with no separator, so it is expected to end
             // with one. An empty install directory gives the relative path
             // "FileWatcher\Mivolin.Terminal.Adapter.FileWatcher.exe".
-            get { return string.Format("{0}FileWatcher{1}{2}", InstallDirectory, Dir.Sep, "Mivolin.Terminal.Adapter.FileWatcher.exe"); }
+            get { return string.Format("{0}FileWatcher{1}{2}", InstallDirectory, Dir.Sep, FileNames.FILE_WATCHER); }
         }
 
         public bool FileWatcherInterfaceEnabled

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using Mivolin.Integ.Domain.Utilities;
 using Mivolin.Terminal.Adapter.Install.Framework;
+using Mivolin.Terminal.Adapter.Updater.Utilities;
+using Mivolin.Common.Setup;
 
 namespace Mivolin.Terminal.Adapter.Updater.Tasks
 {
@@ -21,7 +23,7 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
             try
             {
                 var updateManagementDirectory = _configurationProvider.TtaUpdateManagementDownloadLocation;
-                var msiNameForDownload = "Installer(MivolinTerminalAdapter).msi";
+                var msiNameForDownload = SetupSettings.FULL_TTA_MSI_FILENAME;
                 var checkPath = Path.Combine(updateManagementDirectory, msiNameForDownload);
                 if (File.Exists(checkPath))
                 {
@@ -32,7 +34,7 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
                         File.Delete(installerPath);
                     }
                     File.Move(checkPath, installerPath);
-                    Values["InstallerPath"] = installerPath;
+                    Values[ValueNames.INSTALLER_PATH] = installerPath;
                     result = Success();
                 }
                 else

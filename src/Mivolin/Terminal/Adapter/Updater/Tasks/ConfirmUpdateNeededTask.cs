@@ -39,14 +39,14 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
 
                 if (serverVersionNumber > _localVersionNumber)
                 {
-                    Values["VersionNumber"] = serverVersionNumber.ToString();
+                    Values[ValueNames.VERSION_NUMBER] = serverVersionNumber.ToString();
                     result = Success();
-                    Logger.InfoFormat("Current Version ({0}): '{1}', New Version Available: '{2}'", Values["VersionCheckFile"], _localVersionNumber.ToString(), serverVersionNumber.ToString());
+                    Logger.InfoFormat("Current Version ({0}): '{1}', New Version Available: '{2}'", Values[ValueNames.VERSION_CHECK_FILE], _localVersionNumber.ToString(), serverVersionNumber.ToString());
                 }
                 else
                 {
                     result = Stop("No new updates available.");
-                    Logger.InfoFormat("Current Version ({0}): '{1}', No new updates available", Values["VersionCheckFile"], _localVersionNumber.ToString());
+                    Logger.InfoFormat("Current Version ({0}): '{1}', No new updates available", Values[ValueNames.VERSION_CHECK_FILE], _localVersionNumber.ToString());
                 }
             }
             catch (Exception e)
@@ -61,9 +61,9 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
         private void ExtractLocalFileVersion(MivolinVersion serverVersionNumber)
         {
             _versionFilePath = GetFilePathForVersionCheck(serverVersionNumber);
-            Values["VersionCheckFile"] = Path.GetFileName(_versionFilePath);
+            Values[ValueNames.VERSION_CHECK_FILE] = Path.GetFileName(_versionFilePath);
 
-            if (Values["VersionCheckFile"] == "Updater.exe")
+            if (Values[ValueNames.VERSION_CHECK_FILE] == "Updater.exe")
             {
                 _localVersionNumber = MivolinVersion.FileVersionNumber(_versionFilePath);
             }

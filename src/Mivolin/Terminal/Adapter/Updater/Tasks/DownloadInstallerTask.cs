@@ -7,6 +7,7 @@ using Mivolin.Integ.Domain.Utilities;
 using Mivolin.Terminal.Adapter.Install.Framework;
 using Mivolin.Terminal.Adapter.Install.Framework.Tasks;
 using Mivolin.Terminal.Adapter.Updater.Utilities;
+using Mivolin.Common.Setup;
 
 namespace Mivolin.Terminal.Adapter.Updater.Tasks
 {
@@ -29,7 +30,7 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
 
             ExtraHeaders = _updaterTelemetry.GetTelemetryDataAsHttpHeaders();
             var msiNameForDownload = GetMsiFilenameForDownload();
-            FileToDownload = String.Format("{0}{1}/{2}", "https://integrationdownloads.example/MivolinTerminalAdapter/", Values["VersionNumber"], msiNameForDownload);
+            FileToDownload = String.Format("{0}{1}/{2}", "https://integrationdownloads.example/MivolinTerminalAdapter/", Values[ValueNames.VERSION_NUMBER], msiNameForDownload);
 
             var result = base.Execute();
             
@@ -39,16 +40,16 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
 
         public override void CleanUp()
         {
-            Values["InstallerPath"] = DestinationDirectory.FullName + Path.DirectorySeparatorChar + Path.GetFileName(FileToDownload);
+            Values[ValueNames.INSTALLER_PATH] = DestinationDirectory.FullName + Path.DirectorySeparatorChar + Path.GetFileName(FileToDownload);
         }
         
         private string GetMsiFilenameForDownload()
         {
-            if (Values["VersionCheckFile"] == "Updater.exe")
+            if (Values[ValueNames.VERSION_CHECK_FILE] == "Updater.exe")
             {
-                return "Installer(MivolinUpdateManagement).msi";
+                return SetupSettings.UPDATER_MSI_FILENAME;
             }
-            return "Installer(MivolinTerminalAdapter).msi";
+            return SetupSettings.FULL_TTA_MSI_FILENAME;
         }
     }
 }

@@ -9,6 +9,7 @@ using Mivolin.Integ.Domain.Utilities;
 using Mivolin.Terminal.Adapter.Install.Framework;
 using Mivolin.Terminal.Adapter.Install.Framework.Tasks;
 using Mivolin.Terminal.Adapter.Updater.Utilities;
+using Mivolin.Common.Setup;
 
 namespace Mivolin.Terminal.Adapter.Updater.Tasks
 {
@@ -32,7 +33,7 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
         {
             Logger.Info("DownloadTtaUpdateTask: started");
             Logger.InfoFormat("Trying to download an update, saving to [{0}] if found", DestinationDirectory);
-            LocalFileName = "Installer(MivolinTerminalAdapter).msi";
+            LocalFileName = SetupSettings.FULL_TTA_MSI_FILENAME;
             var fullDownloadPath = Path.Combine(DestinationDirectory.FullName, LocalFileName);
             if(File.Exists(fullDownloadPath))
             {

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Mivolin.Terminal.Adapter.Install.Framework;
+using Mivolin.Terminal.Adapter.Updater.Utilities;
 
 namespace Mivolin.Terminal.Adapter.Updater.Tasks
 {
@@ -13,7 +14,7 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
             TaskResult result = Success();
             try
             {
-                var installerToDelete = Values["InstallerPath"];
+                var installerToDelete = Values[ValueNames.INSTALLER_PATH];
                 if (File.Exists(installerToDelete))
                 {
                     Logger.InfoFormat("Removing installer file found at {0}", installerToDelete);

@@ -28,7 +28,7 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
             try
             {
                 string url = _configurationProvider.TtaUpdateManagementDeploymentInfoUrl;
-                String exitCode = Values["InstallerExitCode"];
+                String exitCode = Values[ValueNames.PROCESS_EXIT_CODE];
                 String releaseName = _configurationProvider.TtaUpdateManagementUpdateReleaseName;
                 string ttaId = _configurationProvider.TtaInstanceId;
                 

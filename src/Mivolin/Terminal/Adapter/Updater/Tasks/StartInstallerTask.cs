@@ -2,6 +2,7 @@ using System.IO;
 using Mivolin.Common.Utility;
 using Mivolin.Terminal.Adapter.Install.Framework;
 using Mivolin.Terminal.Adapter.Install.Framework.Tasks;
+using Mivolin.Terminal.Adapter.Updater.Utilities;
 
 namespace Mivolin.Terminal.Adapter.Updater.Tasks
 {
@@ -23,11 +24,11 @@ namespace Mivolin.Terminal.Adapter.Updater.Tasks
 
             // The MSI log is written next to the installer. Values["InstallerPath"] must already
             // be set by an earlier task.
-            var logPath = Path.GetDirectoryName(Values["InstallerPath"]) + "\\MSI_Install_Log.txt";
+            var logPath = Path.GetDirectoryName(Values[ValueNames.INSTALLER_PATH]) + "\\MSI_Install_Log.txt";
             
             // /qn runs with no UI, /le! logs errors only and flushes each line, and /norestart
             // stops the machine from rebooting.
-            ArgsForRun = string.Format("/qn /le! \"{1}\" /i \"{0}\" /norestart", Values["InstallerPath"], logPath);
+            ArgsForRun = string.Format("/qn /le! \"{1}\" /i \"{0}\" /norestart", Values[ValueNames.INSTALLER_PATH], logPath);
 
             Logger.InfoFormat("StartInstallerTask: File to run is '{0}' with args '{1}'", FileToRun, ArgsForRun);
 

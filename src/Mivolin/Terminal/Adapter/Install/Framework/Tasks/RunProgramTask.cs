@@ -1,5 +1,6 @@
 using System;
 using Mivolin.Common.Utility;
+using Mivolin.Terminal.Adapter.Updater.Utilities;
 
 namespace Mivolin.Terminal.Adapter.Install.Framework.Tasks
 {
@@ -61,7 +62,7 @@ namespace Mivolin.Terminal.Adapter.Install.Framework.Tasks
                 Log(string.Format("RunProgramTask: process return code {0}", exitCode));
                 // The exit code is stored before the success check, so later tasks can read it
                 // even when the install failed.
-                Values["InstallerExitCode"] = exitCode.ToString();
+                Values[ValueNames.PROCESS_EXIT_CODE] = exitCode.ToString();
                 // This logs that the process ran, even when the exit code is about to be treated
                 // as a failure.
                 LogSuccess();
