@@ -438,34 +438,34 @@ namespace Mivolin.Integ.Domain.Utilities
                 // headers are sent.
                 var headers = new WebHeaderCollection();
 
-                var tids = GetMidTidAndTerminalKeyForAllUsers();
+                var users = GetMidTidAndTerminalKeyForAllUsers();
 
-                if (tids.Count > 0)
+                if (users.Count > 0)
                 {
                     var mids = "";
-                    var tidss = "";
+                    var tids = "";
                     var keys = "";
 
-                    if (tids.Count > 0)
+                    if (users.Count > 0)
                     {
-                        foreach (var tid in tids)
+                        foreach (var user in users)
                         {
                             // Builds matching comma-separated lists in user order. For example,
                             // two users give Mids "M1,M2", Tids "T1,T2" and Keys "K1,K2".
-                            mids = mids + tid.First + ",";
-                            tidss = tidss + tid.Second + ",";
-                            keys = keys + tid.Third + ",";
+                            mids = mids + user.First + ",";
+                            tids = tids + user.Second + ",";
+                            keys = keys + user.Third + ",";
                         }
 
                         // Removes the trailing comma; the list is non-empty here, so the length is
                         // at least 1.
                         mids = mids.Substring(0, mids.Length - 1);
-                        tidss = tidss.Substring(0, tidss.Length - 1);
+                        tids = tids.Substring(0, tids.Length - 1);
                         keys = keys.Substring(0, keys.Length - 1);
                     }
 
                     headers["X-Mivolin-Mids"] = mids;
-                    headers["X-Mivolin-Tids"] = tidss;
+                    headers["X-Mivolin-Tids"] = tids;
                     headers["X-Mivolin-Keys"] = keys;
                 }
 

@@ -269,13 +269,13 @@ namespace Mivolin.Integ.Domain.Utilities
                 // that fails, the profile's NTUSER.DAT is mounted temporarily.
                 if (!TryAddMidTidKeyForUserHive(currentSid, result, username))
                 {
-                    var path2 = Path.Combine(path, "NTUSER.DAT");
-                    if (File.Exists(path2))
+                    var hivePath = Path.Combine(path, "NTUSER.DAT");
+                    if (File.Exists(hivePath))
                     {
                         // The hive is mounted under the fixed name "MivolinUpdater", so only one
                         // hive can be mounted at a time. It is unloaded right after the read,
                         // whatever that read returns.
-                        if (_registryEditor.LoadUserHiveFromFile(path2, "MivolinUpdater"))
+                        if (_registryEditor.LoadUserHiveFromFile(hivePath, "MivolinUpdater"))
                         {
                             TryAddMidTidKeyForUserHive("MivolinUpdater", result, username);
                             _registryEditor.UnloadUserHiveFromFile("MivolinUpdater");

@@ -894,13 +894,13 @@ namespace Mivolin.Integ.Domain.Utilities
                 .Where<XmlNode>(node=> node.Attributes["computername"].Value != PosName);
             foreach (var node in remoteDeviceConfigurations)
             {
-                var peremoteDeviceElement = xmlDocument.CreateElement("remotedevice");
-                peremoteDeviceElement.SetAttribute("computername", node.Attributes["computername"].Value);
-                peremoteDeviceElement.SetAttribute("mid", node.Attributes["mid"].Value);
-                peremoteDeviceElement.SetAttribute("tid", node.Attributes["tid"].Value);
-                peremoteDeviceElement.SetAttribute("integrationkey", node.Attributes["integrationkey"].Value);
-                peremoteDeviceElement.SetAttribute("printertype", node.Attributes["printertype"].Value);
-                pairingElement.AppendChild(peremoteDeviceElement);
+                var otherRemoteDeviceElement = xmlDocument.CreateElement("remotedevice");
+                otherRemoteDeviceElement.SetAttribute("computername", node.Attributes["computername"].Value);
+                otherRemoteDeviceElement.SetAttribute("mid", node.Attributes["mid"].Value);
+                otherRemoteDeviceElement.SetAttribute("tid", node.Attributes["tid"].Value);
+                otherRemoteDeviceElement.SetAttribute("integrationkey", node.Attributes["integrationkey"].Value);
+                otherRemoteDeviceElement.SetAttribute("printertype", node.Attributes["printertype"].Value);
+                pairingElement.AppendChild(otherRemoteDeviceElement);
             }
         }
 

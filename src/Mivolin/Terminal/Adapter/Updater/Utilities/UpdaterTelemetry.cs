@@ -61,14 +61,14 @@ namespace Mivolin.Terminal.Adapter.Updater.Utilities
             telemetryData.Add(telemetryName.CurrentVersion, _config.TtaVersion);
             telemetryData.Add(telemetryName.UpdaterVersion, _updaterVersion.GetUpdaterVersion());
 
-            var poSInformation = _ttaLogScanner.ScrapeMostRecentPosInformation();
+            var posInformation = _ttaLogScanner.ScrapeMostRecentPosInformation();
             // The POS fields are left out completely when no log contains POS information.
-            if (poSInformation != null)
+            if (posInformation != null)
             {
-                telemetryData.Add(telemetryName.PosVendor, poSInformation.ProductVendor);
-                telemetryData.Add(telemetryName.PosName, poSInformation.ProductName);
-                telemetryData.Add(telemetryName.PosVersion, poSInformation.ProductVersion);
-                telemetryData.Add(telemetryName.PosSiteReference, poSInformation.SiteReference);
+                telemetryData.Add(telemetryName.PosVendor, posInformation.ProductVendor);
+                telemetryData.Add(telemetryName.PosName, posInformation.ProductName);
+                telemetryData.Add(telemetryName.PosVersion, posInformation.ProductVersion);
+                telemetryData.Add(telemetryName.PosSiteReference, posInformation.SiteReference);
             }
 
             return telemetryData;
