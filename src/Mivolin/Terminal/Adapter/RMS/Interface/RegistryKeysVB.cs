@@ -1,8 +1,3 @@
-using System;
-using System.Diagnostics;
-using Microsoft.VisualBasic;
-using Microsoft.VisualBasic.CompilerServices;
-
 /// <summary>
 /// Registry paths shared by the hooks.
 /// </summary>
@@ -23,9 +18,4 @@ public class RegistryKeysVB
 	public const string RMS_RECEIPT_VARIABLE = "HKEY_CURRENT_USER\\SOFTWARE\\Mivolin\\RMS.Interface\\Receipt.Variable.Index";
 
 	public const string RMS_RECEIPT_INCLUDE_ALL = "HKEY_CURRENT_USER\\SOFTWARE\\Mivolin\\RMS.Interface\\Receipt.IncludeAllReceipts";
-
-	[DebuggerNonUserCode()]
-	public RegistryKeysVB()
-	{
-	}
 }
