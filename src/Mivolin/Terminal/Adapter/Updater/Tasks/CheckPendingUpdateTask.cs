@@ -1,9 +1,9 @@
 using System;
 using System.IO;
+using Mivolin.Common.Setup;
 using Mivolin.Integ.Domain.Utilities;
 using Mivolin.Terminal.Adapter.Install.Framework;
 using Mivolin.Terminal.Adapter.Updater.Utilities;
-using Mivolin.Common.Setup;
 
 namespace Mivolin.Terminal.Adapter.Updater.Tasks
 {

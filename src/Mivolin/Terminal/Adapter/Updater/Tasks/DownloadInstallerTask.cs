@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Mivolin.Common.Setup;
 using Mivolin.Common.Settings;
 using Mivolin.Common.IO;
 using Mivolin.Integ.Domain;
@@ -7,7 +8,6 @@ using Mivolin.Integ.Domain.Utilities;
 using Mivolin.Terminal.Adapter.Install.Framework;
 using Mivolin.Terminal.Adapter.Install.Framework.Tasks;
 using Mivolin.Terminal.Adapter.Updater.Utilities;
-using Mivolin.Common.Setup;
 
 namespace Mivolin.Terminal.Adapter.Updater.Tasks
 {

@@ -4,12 +4,12 @@ using System.IO;
 using System.Net;
 using System.Text;
 using Mivolin.Common.Network;
+using Mivolin.Common.Setup;
 using Mivolin.Integ.Domain;
 using Mivolin.Integ.Domain.Utilities;
 using Mivolin.Terminal.Adapter.Install.Framework;
 using Mivolin.Terminal.Adapter.Install.Framework.Tasks;
 using Mivolin.Terminal.Adapter.Updater.Utilities;
-using Mivolin.Common.Setup;
 
 namespace Mivolin.Terminal.Adapter.Updater.Tasks
 {
